@@ -54,7 +54,7 @@ namespace LANMEMEX.ELD.Data.Local
 
         #region IValidationRepository Members
 
-        public ValidationError GetError(int errorMessageId, int line, int start, int end, string[] messageVariables)
+        public ValidationError GetError(int errorMessageId, int line = 0, int start = 0, int end = 0, params string[] messageVariables)
         {
             // Variables are HTML-encoded before formatting, so the message text from the database
             // may hold markup while user data cannot inject any. A null messageVariables array
@@ -75,7 +75,7 @@ namespace LANMEMEX.ELD.Data.Local
             }).Single();
         }
 
-        public ValidationError GetError(int errorMessageId, int line, int start, int end, object[] messageVariables)
+        public ValidationError GetError(int errorMessageId, int line = 0, int start = 0, int end = 0, params object[] messageVariables)
         {
             // Only string variables are encoded; numbers and other objects keep their own
             // formatting so format specifiers in the message still apply to them.
@@ -93,12 +93,12 @@ namespace LANMEMEX.ELD.Data.Local
             }).Single();
         }
 
-        public ValidationError GetError(ErrorMessage errorMessage, int line, int start, int end, string[] messageVariables)
+        public ValidationError GetError(ErrorMessage errorMessage, int line = 0, int start = 0, int end = 0, params string[] messageVariables)
         {
             return GetError((int)errorMessage, line, start, end, messageVariables);
         }
 
-        public ValidationError GetError(ErrorMessage errorMessage, int line, int start, int end, object[] messageVariables)
+        public ValidationError GetError(ErrorMessage errorMessage, int line = 0, int start = 0, int end = 0, params object[] messageVariables)
         {
             return GetError((int)errorMessage, line, start, end, messageVariables);
         }
@@ -132,7 +132,7 @@ namespace LANMEMEX.ELD.Data.Local
                     Key = s.Field<string>("lookup_key"),
                     Description = s.Field<string>("lookup_value"),
                     ID = Convert.ToInt32(s["lookup_key"]),
-                    EventType = GetGenericLookupValue(LookupSet.DutyStatus, s["attribute1"] as string),
+                    EventType = GetGenericLookupValue(LookupSet.EventType, s["attribute1"] as string),
                     ShortDescription = string.IsNullOrWhiteSpace(s["lookup_value_short"] as string) ?
                         s.Field<string>("lookup_value") :
                         s.Field<string>("lookup_value_short")
@@ -199,7 +199,7 @@ namespace LANMEMEX.ELD.Data.Local
 
         public IEnumerable<State> GetStates()
         {
-            LookupSet lookup = LookupSet.StateProvince;
+            LookupSet lookup = LookupSet.State;
             string cacheKey = GetLookupKey(nameof(GetStates));
 
             if (ResultCache.Contains(cacheKey))
@@ -217,7 +217,7 @@ namespace LANMEMEX.ELD.Data.Local
                 {
                     Key = s.Field<string>("lookup_key"),
                     Description = s.Field<string>("lookup_value"),
-                    Country = GetGenericLookupValue(LookupSet.CountryCode, s["attribute1"] as string)
+                    Country = GetGenericLookupValue(LookupSet.Country, s["attribute1"] as string)
                 }).ToList();
 
             ResultCache.Add(cacheKey, states, DateTimeOffset.Now.AddMinutes(10));

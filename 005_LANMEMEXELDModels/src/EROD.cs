@@ -619,11 +619,11 @@ namespace LANMEMEX.ELD.Models
                 var error = val.GetError(ErrorMessage.UnidentifiedDrivingTime, 0, 0, 0, ev.ToString());
 
                 ev.ValidationMessages.Add(error);
-                if (ev.Code.ID == (int)ELDDutyStatusChangeStatus.Driving)
+                if (ev.Code.ID == (int)DutyStatus.Driving)
                 {
                     // The unidentified driving range ends at the first later active unidentified
                     // non-driving status, or CurrentDateTime if none.
-                    var endEvent = EventList.Where(x => x.EventType == EventType.DutyStatusChange && x.IsUnidentifiedDrivingEvent && x.IsActive && x.DateTime >= ev.DateTime && x.Code.ID != (int)ELDDutyStatusChangeStatus.Driving).FirstOrDefault();
+                    var endEvent = EventList.Where(x => x.EventType == EventType.DutyStatusChange && x.IsUnidentifiedDrivingEvent && x.IsActive && x.DateTime >= ev.DateTime && x.Code.ID != (int)DutyStatus.Driving).FirstOrDefault();
                     times.Add(new Tuple<DateTimeOffset, DateTimeOffset, ValidationError>(ev.DateTime, endEvent?.DateTime ?? CurrentDateTime, error));
                 }
             }

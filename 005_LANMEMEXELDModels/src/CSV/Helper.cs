@@ -1,6 +1,7 @@
 using LANMEMEX.ELD.Models.CSV;
 using LANMEMEX.ELD.Models.Lookups;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace LANMEMEX.ELD.Models.CSV
@@ -37,6 +38,14 @@ namespace LANMEMEX.ELD.Models.CSV
         public static int ToChecksumValue(this string[] vals)
         {
             return vals.Select(x => x.ToChecksumValue()).Sum();
+        }
+
+        /// <summary>
+        /// Sums byte values as an int, so the total is not cut to a byte.
+        /// </summary>
+        public static int Sum(this IEnumerable<byte> vals)
+        {
+            return vals.Select(x => (int)x).Sum();
         }
 
         /// <summary>

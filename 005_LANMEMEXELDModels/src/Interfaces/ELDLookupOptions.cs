@@ -32,6 +32,31 @@ namespace LANMEMEX.ELD.Models.Interfaces
         /// <summary>
         /// Include expired API keys from the portal. Has to be combined with other options.
         /// </summary>
-        IncludeExpired = 8
+        IncludeExpired = 8,
+
+        /// <summary>
+        /// The options used when none are given: valid API keys only.
+        /// </summary>
+        Default = ValidOnly,
+
+        /// <summary>
+        /// Check that the ELD's registration has not expired.
+        /// </summary>
+        CheckRegistrationExpiration = 16,
+
+        /// <summary>
+        /// Check that the ELD is not suspended.
+        /// </summary>
+        CheckSuspension = 32,
+
+        /// <summary>
+        /// Check that the ELD is not revoked.
+        /// </summary>
+        CheckRevocation = 64,
+
+        /// <summary>
+        /// Check that the ELD is not decertified.
+        /// </summary>
+        CheckDecertification = 128
     }
 }

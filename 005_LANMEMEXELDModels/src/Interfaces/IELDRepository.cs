@@ -44,10 +44,10 @@ namespace LANMEMEX.ELD.Models.Interfaces
 
 		void SetOutputFileOwner(Guid fileId, Guid userId);
 
-		IEnumerable<LANMEMEX.ELD.Models.CSV.Header> FindUserTestSubmissions(Guid userId);
+		IEnumerable<LANMEMEX.ELD.Models.Header> FindUserTestSubmissions(Guid userId);
 
-		IEnumerable<LANMEMEX.ELD.Models.CSV.Header> FindProviderTestSubmissions(Guid providerId);
+		IEnumerable<LANMEMEX.ELD.Models.Header> FindProviderTestSubmissions(Guid providerId);
 
-		IEnumerable<LANMEMEX.ELD.Models.CSV.Header> FindELDTestSubmissions(Guid deviceId);
+		IEnumerable<LANMEMEX.ELD.Models.Header> FindELDTestSubmissions(Guid deviceId);
 	}
 }

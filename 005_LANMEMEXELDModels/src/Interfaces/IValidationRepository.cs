@@ -30,12 +30,12 @@ namespace LANMEMEX.ELD.Models.Interfaces {
         /// These overloads identify the message by id or ErrorMessage; line, start and end locate
         /// the error, and messageVariables fills placeholders.
         /// </summary>
-        ValidationError GetError(int errorMessageId, int line, int start, int end, string[] messageVariables);
+        ValidationError GetError(int errorMessageId, int line = 0, int start = 0, int end = 0, params string[] messageVariables);
 
-        ValidationError GetError(ErrorMessage errorMessage, int line, int start, int end, string[] messageVariables);
+        ValidationError GetError(ErrorMessage errorMessage, int line = 0, int start = 0, int end = 0, params string[] messageVariables);
 
-        ValidationError GetError(int errorMessageId, int line, int start, int end, object[] messageVariables);
+        ValidationError GetError(int errorMessageId, int line = 0, int start = 0, int end = 0, params object[] messageVariables);
 
-        ValidationError GetError(ErrorMessage errorMessage, int line, int start, int end, object[] messageVariables);
+        ValidationError GetError(ErrorMessage errorMessage, int line = 0, int start = 0, int end = 0, params object[] messageVariables);
     }
 }

@@ -2,6 +2,7 @@ using LANMEMEX.ELD.Models.Lookups;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using DataType = System.ComponentModel.DataAnnotations.DataType;
 using System.Runtime.Serialization;
 
 namespace LANMEMEX.ELD.Models.Registration

@@ -1,6 +1,7 @@
 using LANMEMEX.ELD.Models.Lookups;
 using System;
 using System.ComponentModel.DataAnnotations;
+using DataType = System.ComponentModel.DataAnnotations.DataType;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 

@@ -1,6 +1,7 @@
 using LANMEMEX.ELD.Models.Lookups;
 using System;
 using System.ComponentModel.DataAnnotations;
+using DataType = System.ComponentModel.DataAnnotations.DataType;
 using System.Linq;
 
 namespace LANMEMEX.ELD.Models.Registration
@@ -23,7 +24,7 @@ namespace LANMEMEX.ELD.Models.Registration
       /// internal; every other non-null role set, even an empty array, makes the user a vendor.
       /// Role names are matched exactly and case-sensitively.
       /// </summary>
-      public UserType Type => (UserRoles == null) ?  UserType.Public : (UserRoles.Contains("Administrator") || UserRoles.Contains("LANMEMEX Approver") || UserRoles.Contains("LANMEMEX Reviewer")) ? UserType.Lanmemex : UserType.Vendor;
+      public UserType Type => (UserRoles == null) ?  UserType.Public : (UserRoles.Contains("Administrator") || UserRoles.Contains("LANMEMEX Approver") || UserRoles.Contains("LANMEMEX Reviewer")) ? UserType.LANMEMEX : UserType.Provider;
 
       public LANMEMEX.ELD.Models.Lookups.GenericLookupValue Status { get; set; }
 

@@ -6,11 +6,11 @@ using System.Runtime.Caching;
 
 namespace LANMEMEX.ELD.Data.Local
 {
-    public static class VendorDataAccess
+    public static class ValidationDataAccess
     {
         private static string schemaName;
 
-        static VendorDataAccess()
+        static ValidationDataAccess()
         {
             // The trailing dot lets each method build the full name by plain concatenation. For
             // example, "[ELD]." + "VALIDATION_DATA_ACCESS_GET_DATA_TYPES" gives
@@ -241,6 +241,9 @@ namespace LANMEMEX.ELD.Data.Local
             public const string activateErrorMessageDesc = "VALIDATION_DATA_ACCESS_ACTIVATE_ERROR_MESSAGE_DESC";
             public const string getDriverViolationParameterData = "VALIDATION_DATA_ACCESS_DRIVER_VIOLATION";
             public const string getDriverViolationMessage = "VALIDATION_DATA_ACCESS_VIOLATION_TYPE";
+            public const string getEldProviderName = "VALIDATION_DATA_ACCESS_GET_ELD_PROVIDER_NAME";
+            public const string getElds = "VALIDATION_DATA_ACCESS_GET_ELDS";
+            public const string checkEldStatus = "VALIDATION_DATA_ACCESS_CHECK_ELD_STATUS";
         }
 
         // Data Type List
@@ -605,5 +608,40 @@ namespace LANMEMEX.ELD.Data.Local
             object[] Value = new object[0];
             return Execute_SP_DataTable(SP, Param, ParamType, Value);
         }
-    }
+    
+        // registered ELDs and their providers
+        public static string getEldProviderName(string pEldRegistrationId)
+        {
+            string SP = SchemaName + SPName.getEldProviderName;
+            string[] Param = new string[] { "P_ELD_REGISTRATION_ID" };
+            SqlDbType[] ParamType = new SqlDbType[] { SqlDbType.VarChar };
+            object[] Value = new object[] { pEldRegistrationId };
+            DataTable dt = Execute_SP_DataTable(SP, Param, ParamType, Value);
+            return dt.Rows.Count == 0 ? null : dt.Rows[0][0] as string;
+        }
+
+        /// <summary>
+        /// An empty pEldRegistrationId lists every registered ELD.
+        /// </summary>
+        public static DataTable getElds(string pEldRegistrationId)
+        {
+            string SP = SchemaName + SPName.getElds;
+            string[] Param = new string[] { "P_ELD_REGISTRATION_ID" };
+            SqlDbType[] ParamType = new SqlDbType[] { SqlDbType.VarChar };
+            object[] Value = new object[] { pEldRegistrationId };
+            return Execute_SP_DataTable(SP, Param, ParamType, Value);
+        }
+
+        /// <summary>
+        /// Returns the ELDStatus number of the device; the check flags are "Y" or "N".
+        /// </summary>
+        public static object checkEldStatus(string pEldRegistrationId, string pEldId, string pCertificate, string pCheckExpiration, string pCheckSuspension, string pCheckRevocation, string pCheckDecertification)
+        {
+            string SP = SchemaName + SPName.checkEldStatus;
+            string[] Param = new string[] { "P_ELD_REGISTRATION_ID", "P_ELD_ID", "P_CERTIFICATE", "P_CHECK_EXPIRATION", "P_CHECK_SUSPENSION", "P_CHECK_REVOCATION", "P_CHECK_DECERTIFICATION" };
+            SqlDbType[] ParamType = new SqlDbType[] { SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.VarChar };
+            object[] Value = new object[] { pEldRegistrationId, pEldId, pCertificate, pCheckExpiration, pCheckSuspension, pCheckRevocation, pCheckDecertification };
+            return Execute_SP_DataTable(SP, Param, ParamType, Value).Rows[0][0];
+        }
+}
 }
