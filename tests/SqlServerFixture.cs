@@ -20,6 +20,9 @@ namespace eRODS.Tests
 
         public SqlServerFixture()
         {
+            // Under Mono, System.Web's default encoder reads the web configuration, which in a test
+            // AppDomain replaces the tests' own config: set the encoder before HtmlEncode first runs.
+            System.Web.Util.HttpEncoder.Current = System.Web.Util.HttpEncoder.Default;
             var builder = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString);
             int port = int.Parse(builder.DataSource.Split(',')[1]);
             string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;

@@ -778,6 +778,7 @@ namespace LANMEMEX.ELD.Models
                             periodDrivingTime = new TimeSpan();
                             drivingTime = new TimeSpan();
                             currentDrivingTime = new TimeSpan();
+                            currentDutyTime = new TimeSpan();
                             currentOffDutyTime = new TimeSpan();
                             drivingSeconds = timeDiff;
                         }
