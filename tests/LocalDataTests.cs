@@ -1,13 +1,41 @@
 using LANMEMEX.ELD.Data.Local;
+using LANMEMEX.ELD.Models.eRODS;
+using LANMEMEX.ELD.Models.Lookups;
+using LANMEMEX.ELD.Models.Registration;
+using System;
+using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using Xunit;
 
 namespace eRODS.Tests
 {
+    /// <summary>
+    /// The jobs on local data, through LocalDataAccess and the repositories as eRODS calls them.
+    /// </summary>
     [Collection("database")]
     public class LocalDataTests
     {
+        public static X509Certificate2 PortalCertificate => new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "001_ERODS", "eRODS.crt"));
+
+        /// <summary>
+        /// What the portal does with an upload: the private key opens the AES key and IV.
+        /// </summary>
+        public static string Decrypt(byte[] contents, byte[] iv, byte[] key)
+        {
+            var pfx = new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "stubs", "Portal", "eRODS.pfx"), "", X509KeyStorageFlags.Exportable);
+            using (var rsa = pfx.GetRSAPrivateKey())
+            using (var aes = Aes.Create())
+            using (var decryptor = aes.CreateDecryptor(rsa.Decrypt(key, RSAEncryptionPadding.OaepSHA1), rsa.Decrypt(iv, RSAEncryptionPadding.OaepSHA1)))
+            {
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(contents, 0, contents.Length));
+            }
+        }
+
         [Fact]
         public void StatesComeFromTheDatabase()
         {
@@ -22,8 +50,98 @@ namespace eRODS.Tests
         [Fact]
         public void UnknownProcedureRaisesSqlException()
         {
-            var ex = Assert.Throws<SqlException>(() => ValidationDataAccess.getLookupSets("N"));
-            Assert.Contains("VALIDATION_DATA_ACCESS_GET_LOOKUP_SETS", ex.Message);
+            var ex = Assert.Throws<SqlException>(() => ValidationDataAccess.getDataTypes());
+            Assert.Contains("VALIDATION_DATA_ACCESS_GET_DATA_TYPES", ex.Message);
+        }
+
+        [Fact]
+        public void PreservedFileWaitsEncryptedForThePortalUntilUploaded()
+        {
+            var body = System.IO.File.ReadAllText(OpenFileTests.DataFile("ELD_valid.csv"));
+            LocalDataAccess.SaveForTransmission(body, "preserved.csv", PortalCertificate);
+
+            var row = LocalDataAccess.GetPendingELDTransmisisons().AsEnumerable().Single(x => x.Field<string>("file_name") == "preserved.csv");
+            Assert.NotEqual(Encoding.UTF8.GetBytes(body), row.Field<byte[]>("contents_enc"));
+            Assert.Equal(body, Decrypt(row.Field<byte[]>("contents_enc"), row.Field<byte[]>("iv_enc"), row.Field<byte[]>("key_enc")));
+
+            // The login upload: each pending row is read, sent, then deleted.
+            foreach (DataRow pending in LocalDataAccess.GetPendingELDTransmisisons().Rows)
+            {
+                LocalDataAccess.DeletePendingELDTransmission(pending.Field<Guid>("eld_id"));
+            }
+            Assert.Empty(LocalDataAccess.GetPendingELDTransmisisons().Rows);
+        }
+
+        [Fact]
+        public void LastDatabaseUpdateRoundTrips()
+        {
+            LocalDataAccess.SetConfigValue("last_db_update", "1700000000");
+            LocalDataAccess.SetConfigValue("last_db_update", "1765700000");
+
+            Assert.Equal("1765700000", LocalDataAccess.GetConfigValue("last_db_update"));
+            Assert.Null(LocalDataAccess.GetConfigValue("no_such_key"));
+        }
+
+        [Fact]
+        public void SavedSafetyOfficialCodeIsKeptPerUser()
+        {
+            LocalDataAccess.SetSavedSafetyOfficialCode(101, "SO101");
+            LocalDataAccess.SetSavedSafetyOfficialCode(102, "SO102");
+            LocalDataAccess.SetSavedSafetyOfficialCode(101, "SO101B");
+
+            Assert.Equal("SO101B", LocalDataAccess.GetSavedSafetyOfficialCode(101));
+            Assert.Equal("SO102", LocalDataAccess.GetSavedSafetyOfficialCode(102));
+            // Login falls back to the badge number for a user with no saved code.
+            Assert.True(string.IsNullOrWhiteSpace(LocalDataAccess.GetSavedSafetyOfficialCode(999)));
+        }
+
+        [Fact]
+        public void EldListShowsTheShippedThenTheRefreshedDevices()
+        {
+            var vendors = new LocalVendorRepository();
+            Assert.Contains(vendors.GetELDs(), x => x.ELDIdentifier == "RL1000" && x.Provider.Name == "Prairie Telematics" && x.Status.ID == 5);
+
+            var provider = new Provider { Id = Guid.NewGuid(), Name = "Harbor Devices", PrivateEmail = "eld@harbor.example", Website = "https://harbor.example" };
+            var device = new Device { Id = Guid.NewGuid(), Provider = provider, ProductName = "HarborLog", Model = "H1", Version = "2.0", ELDIdentifier = "HRB001", ELDRegistrationId = "HB01", Status = new GenericLookupValue { ID = 5 } };
+            LocalDataAccess.UpdateVendorInfo(new[] { device }, new[] { provider });
+
+            var eld = Assert.Single(vendors.GetELDs());
+            Assert.Equal(device.Id, eld.Id);
+            Assert.Equal("Harbor Devices", eld.Provider.Name);
+            Assert.Equal("Registered", eld.Status.Description);
+            Assert.Equal("Harbor Devices", vendors.GetELDProviderName("HB01"));
+        }
+
+        [Fact]
+        public void RefreshedValidationMetadataIsWhatValidationReads()
+        {
+            // The seven tables as the portal sends them, one lookup value changed.
+            var lookupSets = ValidationDataAccess.getLookupSets("Y");
+            var lookupSetValues = new DataTable();
+            foreach (DataRow set in lookupSets.Rows) lookupSetValues.Merge(ValidationDataAccess.getLookupSetValues(Convert.ToInt32(set["lookup_set_id"]), "Y"));
+            var fileLines = ValidationDataAccess.getFileLines("Y");
+            var fileLineValues = new DataTable();
+            foreach (DataRow line in fileLines.Rows) fileLineValues.Merge(ValidationDataAccess.getFileLineValues(Convert.ToInt32(line["line_id"]), "Y"));
+            lookupSetValues.AsEnumerable().Single(x => Convert.ToInt32(x["lookup_set_id"]) == (int)LookupSet.MalfunctionOrDiagnosticCode && x.Field<string>("lookup_key") == "P")["lookup_value"] = "Power compliance malfunction (revised)";
+            var data = new ValidationDataSet
+            {
+                ErorrMessages = SimpleDataTable.FromDataTable(ValidationDataAccess.getErrorMessages("Y")),
+                ErrorMessageDescriptions = SimpleDataTable.FromDataTable(ValidationDataAccess.getErrorMessageDescriptions("Y")),
+                RegularExpressions = SimpleDataTable.FromDataTable(ValidationDataAccess.getRegexpDefintiions("Y")),
+                FileLines = SimpleDataTable.FromDataTable(fileLines),
+                FileLineValues = SimpleDataTable.FromDataTable(fileLineValues),
+                LookupSets = SimpleDataTable.FromDataTable(lookupSets),
+                LookupSetValues = SimpleDataTable.FromDataTable(lookupSetValues)
+            };
+
+            LocalDataAccess.UpdateValidationMetadata(data.ErorrMessages.ToDataTable(), data.ErrorMessageDescriptions.ToDataTable(), data.RegularExpressions.ToDataTable(),
+                data.FileLineValues.ToDataTable(), data.FileLines.ToDataTable(), data.LookupSets.ToDataTable(), data.LookupSetValues.ToDataTable());
+
+            Assert.Equal("Power compliance malfunction (revised)", new LocalValidationRepository().GetGenericLookupValue(LookupSet.MalfunctionOrDiagnosticCode, "P").Description);
+            Assert.Equal(data.FileLineValues.Data.Length, fileLines.AsEnumerable().Sum(x => ValidationDataAccess.getFileLineValues(Convert.ToInt32(x["line_id"]), "Y").Rows.Count));
+            var regex = ValidationDataAccess.getFileLineValues((int)LANMEMEX.ELD.Models.CSV.LineType.HeaderSegmentELDInfoLine, "N").Rows[0];
+            Assert.Equal("^[A-Z0-9]{4}$", regex["regexp_text"]);
+            Assert.Equal(DBNull.Value, ValidationDataAccess.getLookupSetValues((int)LookupSet.Country, "N").Rows[0]["attribute1"]);
         }
     }
 }

@@ -3,14 +3,14 @@
 -- makes the ELD.mdf that the launcher deploys. The database file is attached as schema ELD.
 -- A stored procedure is a row of ELD.SQL_PROCEDURES: its SQL runs with the call's parameters bound
 -- by name (@NAME); a table-valued parameter becomes the temporary table of its name, whose columns
--- table_columns names in order.
+-- table_columns names in order, written as "name(column, column); other(column)".
 -- Places: town names and coordinates from the GeoNames gazetteer (CC BY 4.0, geonames.org), one town
 -- for each area of about 0.7 by 0.9 degrees.
 
 CREATE TABLE ELD.SQL_PROCEDURES (
     name VARCHAR(128) PRIMARY KEY,
     body TEXT NOT NULL,
-    table_columns VARCHAR(256)
+    table_columns VARCHAR(2000)
 );
 
 -- Lookup sets and their values (the LookupSet enum gives the ids).
@@ -2236,6 +2236,27 @@ INSERT INTO ELD.PLACES (name, state, latitude, longitude) VALUES
 ('Watson Lake', 'YT', 60.0635, -128.7089),
 ('Whitehorse', 'YT', 60.7161, -135.0538);
 
+-- The program's own data. USER_SO_CODE and PENDING_OUTPUT_FILES keep this column order and ship
+-- empty: the launcher carries their rows over to a new database version by position.
+CREATE TABLE ELD.USER_SO_CODE (
+    user_id INT PRIMARY KEY,
+    so_code NVARCHAR(50) NOT NULL
+);
+
+CREATE TABLE ELD.PENDING_OUTPUT_FILES (
+    eld_id UNIQUEIDENTIFIER PRIMARY KEY,
+    file_name NVARCHAR(260) NOT NULL,
+    contents_enc VARBINARY NOT NULL,
+    iv_enc VARBINARY NOT NULL,
+    key_enc VARBINARY NOT NULL,
+    created_date DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ELD.CONFIG (
+    config_key VARCHAR(50) PRIMARY KEY,
+    config_value NVARCHAR(400)
+);
+
 -- Stored procedures, under the names the callers send. The SQL is kept as data, so its quotes are doubled.
 INSERT INTO ELD.SQL_PROCEDURES (name, body, table_columns) VALUES
 ('VALIDATION_DATA_ACCESS_GET_LOOKUP_SET_VALUES',
@@ -2251,11 +2272,26 @@ INSERT INTO ELD.SQL_PROCEDURES (name, body, table_columns) VALUES
  'SELECT line_id, description, required_flag, value_count, active_flag FROM ELD.FILE_LINES WHERE line_id = @P_LINE_ID', NULL),
 ('VALIDATION_DATA_ACCESS_GET_FILE_LINE_VALUES',
  'SELECT v.value_id, v.line_id, v.position, v.description, v.required_flag, v.min_length, v.max_length,
-         r.regexp_text, v.lookup_id, v.data_type_id, v.data_type_error_message_id, v.regexp_error_message_id,
-         v.required_error_message_id, v.length_error_message_id, v.lookup_error_message_id, v.active_flag
+         v.regexp_id, v.lookup_id, v.data_type_id, v.data_type_error_message_id, v.regexp_error_message_id,
+         v.required_error_message_id, v.length_error_message_id, v.lookup_error_message_id, v.active_flag, r.regexp_text
   FROM ELD.FILE_LINE_VALUES v LEFT JOIN ELD.REGULAR_EXPRESSIONS r ON r.regexp_id = v.regexp_id
   WHERE v.line_id = @P_LINE_ID AND (v.active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'')
   ORDER BY v.position', NULL),
+('VALIDATION_DATA_ACCESS_GET_FILE_LINES',
+ 'SELECT line_id, description, required_flag, value_count, active_flag FROM ELD.FILE_LINES
+  WHERE active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'' ORDER BY line_id', NULL),
+('VALIDATION_DATA_ACCESS_GET_LOOKUP_SETS',
+ 'SELECT lookup_set_id, description, active_flag FROM ELD.LOOKUP_SETS
+  WHERE active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'' ORDER BY lookup_set_id', NULL),
+('VALIDATION_DATA_ACCESS_GET_REGEXP_DEFINTIIONS',
+ 'SELECT regexp_id, description, regexp_text, active_flag FROM ELD.REGULAR_EXPRESSIONS
+  WHERE active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'' ORDER BY regexp_id', NULL),
+('VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGES',
+ 'SELECT error_message_id, error_type_id, description, description_id, group_by_txt, active_flag FROM ELD.ERROR_MESSAGES
+  WHERE active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'' ORDER BY error_message_id', NULL),
+('VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGE_DESCRIPTIONS',
+ 'SELECT description_id, description, active_flag FROM ELD.ERROR_MESSAGE_DESCRIPTIONS
+  WHERE active_flag = ''Y'' OR @P_INCLUDE_INACTIVE = ''Y'' ORDER BY description_id', NULL),
 ('VALIDATION_DATA_ACCESS_GET_ELDS',
  'SELECT e.eld_id, e.vendor_id, p.company_name, p.email, p.public_email, p.public_phone, p.website,
          e.device_name, e.model_number, e.software_version, e.eld_identifier, e.eld_registration_id,
@@ -2279,4 +2315,65 @@ INSERT INTO ELD.SQL_PROCEDURES (name, body, table_columns) VALUES
   FROM locs l JOIN ELD.PLACES p ON p.place_id =
       (SELECT q.place_id FROM ELD.PLACES q
        ORDER BY (q.latitude - l.latitude) * (q.latitude - l.latitude)
-              + (q.longitude - l.longitude) * (q.longitude - l.longitude) * 0.6 LIMIT 1)', 'latitude,longitude');
+              + (q.longitude - l.longitude) * (q.longitude - l.longitude) * 0.6 LIMIT 1)', 'locs(latitude, longitude)'),
+('LOCAL_DATA_ACCESS_GET_CONFIG_VALUE',
+ 'SELECT config_key, config_value FROM ELD.CONFIG WHERE config_key = @P_CONFIG_KEY', NULL),
+('LOCAL_DATA_ACCESS_SET_CONFIG_VALUE',
+ 'INSERT INTO ELD.CONFIG (config_key, config_value) VALUES (@P_CONFIG_KEY, @P_CONFIG_VALUE)
+  ON CONFLICT (config_key) DO UPDATE SET config_value = excluded.config_value', NULL),
+('LOCAL_DATA_ACCESS_GET_SO_CODE',
+ 'SELECT user_id, so_code FROM ELD.USER_SO_CODE WHERE user_id = @P_USER_ID', NULL),
+('LOCAL_DATA_ACCESS_SET_SO_CODE',
+ 'INSERT INTO ELD.USER_SO_CODE (user_id, so_code) VALUES (@P_USER_ID, @P_SO_CODE)
+  ON CONFLICT (user_id) DO UPDATE SET so_code = excluded.so_code', NULL),
+('LOCAL_DATA_ACCESS_SAVE_FOR_TRANSMISSION',
+ 'INSERT INTO ELD.PENDING_OUTPUT_FILES (eld_id, file_name, contents_enc, iv_enc, key_enc)
+  VALUES (@P_ELD_ID, @P_FILE_NAME, @P_CONTENTS_ENC, @P_IV_ENC, @P_KEY_ENC)', NULL),
+('LOCAL_DATA_ACCESS_GET_PENDING_OUTPUT_FILES',
+ 'SELECT eld_id, file_name, contents_enc, iv_enc, key_enc FROM ELD.PENDING_OUTPUT_FILES ORDER BY created_date', NULL),
+('LOCAL_DATA_ACCESS_DELETE_PENDING_OUTPUT_FILE',
+ 'DELETE FROM ELD.PENDING_OUTPUT_FILES WHERE eld_id = @P_ELD_ID', NULL),
+('LOCAL_DATA_ACCESS_UPDATE_VENDOR_INFO',
+ 'DELETE FROM ELD.ELDS;
+  DELETE FROM ELD.PROVIDERS;
+  INSERT INTO ELD.PROVIDERS (vendor_id, company_name, email, public_email, public_phone, website)
+  SELECT vendor_id, company_name, email, public_email, public_phone, website FROM providers;
+  INSERT INTO ELD.ELDS (eld_id, vendor_id, device_name, model_number, software_version, eld_identifier, eld_registration_id, status_id, revoke_reason)
+  SELECT eld_id, vendor_id, device_name, model_number, software_version, eld_identifier, eld_registration_id, status_id, revoke_reason FROM elds',
+ 'providers(vendor_id, company_name, email, public_email, public_phone, website);
+  elds(eld_id, vendor_id, device_name, model_number, software_version, eld_identifier, eld_registration_id, status_id, revoke_reason)'),
+('LOCAL_DATA_ACCESS_UPDATE_VALIDATION_METADATA',
+ 'DELETE FROM ELD.ERROR_MESSAGES;
+  INSERT INTO ELD.ERROR_MESSAGES (error_message_id, error_type_id, description, description_id, group_by_txt, active_flag)
+  SELECT error_message_id, error_type_id, description, description_id, NULLIF(group_by_txt, ''''), active_flag FROM errorMessages;
+  DELETE FROM ELD.ERROR_MESSAGE_DESCRIPTIONS;
+  INSERT INTO ELD.ERROR_MESSAGE_DESCRIPTIONS (description_id, description, active_flag)
+  SELECT description_id, description, active_flag FROM errorMessageDescriptions;
+  DELETE FROM ELD.REGULAR_EXPRESSIONS;
+  INSERT INTO ELD.REGULAR_EXPRESSIONS (regexp_id, description, regexp_text, active_flag)
+  SELECT regexp_id, description, regexp_text, active_flag FROM regularExpressions;
+  DELETE FROM ELD.FILE_LINE_VALUES;
+  INSERT INTO ELD.FILE_LINE_VALUES (value_id, line_id, position, description, required_flag, min_length, max_length,
+      regexp_id, lookup_id, data_type_id, data_type_error_message_id, regexp_error_message_id,
+      required_error_message_id, length_error_message_id, lookup_error_message_id, active_flag)
+  SELECT value_id, line_id, position, description, required_flag, min_length, max_length,
+      regexp_id, lookup_id, data_type_id, data_type_error_message_id, regexp_error_message_id,
+      required_error_message_id, length_error_message_id, lookup_error_message_id, active_flag FROM fileLineValues;
+  DELETE FROM ELD.FILE_LINES;
+  INSERT INTO ELD.FILE_LINES (line_id, description, required_flag, value_count, active_flag)
+  SELECT line_id, description, required_flag, value_count, active_flag FROM fileLines;
+  DELETE FROM ELD.LOOKUP_SETS;
+  INSERT INTO ELD.LOOKUP_SETS (lookup_set_id, description, active_flag)
+  SELECT lookup_set_id, description, active_flag FROM lookupSets;
+  DELETE FROM ELD.LOOKUP_SET_VALUES;
+  INSERT INTO ELD.LOOKUP_SET_VALUES (value_id, lookup_set_id, lookup_key, lookup_value, lookup_value_short, attribute1, active_flag)
+  SELECT value_id, lookup_set_id, lookup_key, lookup_value, NULLIF(lookup_value_short, ''''), NULLIF(attribute1, ''''), active_flag FROM lookupSetValues',
+ 'errorMessages(error_message_id, error_type_id, description, description_id, group_by_txt, active_flag);
+  errorMessageDescriptions(description_id, description, active_flag);
+  regularExpressions(regexp_id, description, regexp_text, active_flag);
+  fileLineValues(value_id, line_id, position, description, required_flag, min_length, max_length, regexp_id, lookup_id,
+      data_type_id, data_type_error_message_id, regexp_error_message_id, required_error_message_id,
+      length_error_message_id, lookup_error_message_id, active_flag, regexp_text);
+  fileLines(line_id, description, required_flag, value_count, active_flag);
+  lookupSets(lookup_set_id, description, active_flag);
+  lookupSetValues(value_id, lookup_set_id, lookup_key, lookup_value, lookup_value_short, attribute1, active_flag)');

@@ -1,7 +1,8 @@
 // Stand-in for SQL Server (the program ships a LocalDB database, and SQL Server cannot run here).
 // A small TDS server on 127.0.0.1 that System.Data.SqlClient logs in to; it answers RPC calls to
 // [ELD].NAME by running the SQLite text that the served database stores for NAME in
-// ELD.SQL_PROCEDURES, with the call's parameters bound by name. No T-SQL batches.
+// ELD.SQL_PROCEDURES, with the call's parameters bound by name; a table-valued parameter becomes a
+// temporary table of its name, with the column names that table_columns gives it. No T-SQL batches.
 //   SqlServer serve <port> <database file>
 //   SqlServer create <script file> <database file>
 using Microsoft.Data.Sqlite;

@@ -170,7 +170,7 @@ public sealed class TdsSession
                 if (type.Id == TdsType.Tvp)
                 {
                     tables.Add(paramName);
-                    TdsType.ReadTable(r, db, paramName, tableColumns?.Split(',').Select(x => x.Trim()).ToArray());
+                    TdsType.ReadTable(r, db, paramName, TableColumns(tableColumns, paramName));
                 }
                 else
                 {
@@ -227,6 +227,17 @@ public sealed class TdsSession
                 drop.ExecuteNonQuery();
             }
         }
+    }
+
+    /// <summary>
+    /// The column names of a table-valued parameter, from table_columns written as
+    /// "name(column, column); other(column)".
+    /// </summary>
+    private static string[] TableColumns(string tableColumns, string parameter)
+    {
+        var table = (tableColumns ?? "").Split(';').Select(x => x.Split('(', ')'))
+            .FirstOrDefault(x => x.Length > 1 && x[0].Trim().TrimStart('@').Equals(parameter, StringComparison.OrdinalIgnoreCase));
+        return table?[1].Split(',').Select(x => x.Trim()).ToArray();
     }
 
     /// <summary>
