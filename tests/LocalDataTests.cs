@@ -1,5 +1,4 @@
 using LANMEMEX.ELD.Data.Local;
-using LANMEMEX.ELD.Models.eRODS;
 using LANMEMEX.ELD.Models.Lookups;
 using LANMEMEX.ELD.Models.Registration;
 using System;
@@ -116,29 +115,16 @@ namespace eRODS.Tests
         public void RefreshedValidationMetadataIsWhatValidationReads()
         {
             // The seven tables as the portal sends them, one lookup value changed.
-            var lookupSets = ValidationDataAccess.getLookupSets("Y");
-            var lookupSetValues = new DataTable();
-            foreach (DataRow set in lookupSets.Rows) lookupSetValues.Merge(ValidationDataAccess.getLookupSetValues(Convert.ToInt32(set["lookup_set_id"]), "Y"));
-            var fileLines = ValidationDataAccess.getFileLines("Y");
-            var fileLineValues = new DataTable();
-            foreach (DataRow line in fileLines.Rows) fileLineValues.Merge(ValidationDataAccess.getFileLineValues(Convert.ToInt32(line["line_id"]), "Y"));
-            lookupSetValues.AsEnumerable().Single(x => Convert.ToInt32(x["lookup_set_id"]) == (int)LookupSet.MalfunctionOrDiagnosticCode && x.Field<string>("lookup_key") == "P")["lookup_value"] = "Power compliance malfunction (revised)";
-            var data = new ValidationDataSet
-            {
-                ErorrMessages = SimpleDataTable.FromDataTable(ValidationDataAccess.getErrorMessages("Y")),
-                ErrorMessageDescriptions = SimpleDataTable.FromDataTable(ValidationDataAccess.getErrorMessageDescriptions("Y")),
-                RegularExpressions = SimpleDataTable.FromDataTable(ValidationDataAccess.getRegexpDefintiions("Y")),
-                FileLines = SimpleDataTable.FromDataTable(fileLines),
-                FileLineValues = SimpleDataTable.FromDataTable(fileLineValues),
-                LookupSets = SimpleDataTable.FromDataTable(lookupSets),
-                LookupSetValues = SimpleDataTable.FromDataTable(lookupSetValues)
-            };
+            var data = Portal.PortalService.ValidationMetadata();
+            var values = data.LookupSetValues;
+            int set = Array.IndexOf(values.ColumnNames, "lookup_set_id"), key = Array.IndexOf(values.ColumnNames, "lookup_key");
+            values.Data.Single(x => x[set] == ((int)LookupSet.MalfunctionOrDiagnosticCode).ToString() && x[key] == "P")[Array.IndexOf(values.ColumnNames, "lookup_value")] = "Power compliance malfunction (revised)";
 
             LocalDataAccess.UpdateValidationMetadata(data.ErorrMessages.ToDataTable(), data.ErrorMessageDescriptions.ToDataTable(), data.RegularExpressions.ToDataTable(),
                 data.FileLineValues.ToDataTable(), data.FileLines.ToDataTable(), data.LookupSets.ToDataTable(), data.LookupSetValues.ToDataTable());
 
             Assert.Equal("Power compliance malfunction (revised)", new LocalValidationRepository().GetGenericLookupValue(LookupSet.MalfunctionOrDiagnosticCode, "P").Description);
-            Assert.Equal(data.FileLineValues.Data.Length, fileLines.AsEnumerable().Sum(x => ValidationDataAccess.getFileLineValues(Convert.ToInt32(x["line_id"]), "Y").Rows.Count));
+            Assert.Equal(data.FileLineValues.Data.Length, Portal.PortalService.ValidationMetadata().FileLineValues.Data.Length);
             var regex = ValidationDataAccess.getFileLineValues((int)LANMEMEX.ELD.Models.CSV.LineType.HeaderSegmentELDInfoLine, "N").Rows[0];
             Assert.Equal("^[A-Z0-9]{4}$", regex["regexp_text"]);
             Assert.Equal(DBNull.Value, ValidationDataAccess.getLookupSetValues((int)LookupSet.Country, "N").Rows[0]["attribute1"]);

@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
@@ -16,39 +17,74 @@ namespace eRODS.Tests
     public sealed class SqlServerFixture : IDisposable
     {
         public static readonly string RepositoryRoot = FindRoot();
-        private readonly Process server;
+        public static readonly string Configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;
+        private readonly IDisposable server;
 
         public SqlServerFixture()
         {
             // Under Mono, System.Web's default encoder reads the web configuration, which in a test
             // AppDomain replaces the tests' own config: set the encoder before HtmlEncode first runs.
             System.Web.Util.HttpEncoder.Current = System.Web.Util.HttpEncoder.Default;
-            var builder = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString);
-            int port = int.Parse(builder.DataSource.Split(',')[1]);
-            string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;
-            string standIn = Path.Combine(RepositoryRoot, "stubs", "SqlServer", "bin", configuration, "net10.0", "SqlServer.dll");
-            DatabaseFile = Path.Combine(Path.GetTempPath(), $"eRODS-tests-{Guid.NewGuid():N}.mdf");
-            Run(standIn, $"create \"{Path.Combine(RepositoryRoot, "003_LANMEMEXELDDataLocal", "DB", "ELD.sql")}\" \"{DatabaseFile}\"").WaitForExit();
-            server = Run(standIn, $"serve {port} \"{DatabaseFile}\"");
-            for (int i = 0; ; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", port)) break; }
-                catch (SocketException) when (i < 100) { Thread.Sleep(100); }
-            }
+            server = Serve(ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString);
         }
-
-        public string DatabaseFile { get; }
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
-            File.Delete(DatabaseFile);
+            server.Dispose();
         }
 
-        private static Process Run(string dll, string args)
+        /// <summary>
+        /// Serves a new database made from the script on the port of a connection string.
+        /// </summary>
+        public static IDisposable Serve(string connectionString)
         {
-            return Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {args}") { UseShellExecute = false });
+            int port = int.Parse(new SqlConnectionStringBuilder(connectionString).DataSource.Split(',')[1]);
+            string standIn = Path.Combine(RepositoryRoot, "stubs", "SqlServer", "bin", Configuration, "net10.0", "SqlServer.dll");
+            string database = Path.Combine(Path.GetTempPath(), $"eRODS-tests-{Guid.NewGuid():N}.mdf");
+            Start("dotnet", $"\"{standIn}\" create \"{Path.Combine(RepositoryRoot, "003_LANMEMEXELDDataLocal", "DB", "ELD.sql")}\" \"{database}\"").WaitForExit();
+            return new Server(Start("dotnet", $"\"{standIn}\" serve {port} \"{database}\""), port, database);
+        }
+
+        public static Process Start(string program, string args)
+        {
+            return Process.Start(new ProcessStartInfo(program, args) { UseShellExecute = false });
+        }
+
+        /// <summary>
+        /// Builds an executable of the given assembly version, such as an eRODS.exe of a newer build.
+        /// </summary>
+        public static void BuildExe(string path, string version)
+        {
+            using (var compiler = CodeDomProvider.CreateProvider("CSharp"))
+            {
+                var result = compiler.CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = path, GenerateExecutable = true },
+                    $"[assembly: System.Reflection.AssemblyVersion(\"{version}\")] class Program {{ static void Main() {{ }} }}");
+                Assert.False(result.Errors.HasErrors);
+            }
+        }
+
+        private sealed class Server : IDisposable
+        {
+            private readonly Process process;
+            private readonly string database;
+
+            public Server(Process process, int port, string database)
+            {
+                this.process = process;
+                this.database = database;
+                for (int i = 0; ; i++)
+                {
+                    try { using (new TcpClient("127.0.0.1", port)) break; }
+                    catch (SocketException) when (i < 100) { Thread.Sleep(100); }
+                }
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+                process.WaitForExit();
+                File.Delete(database);
+            }
         }
 
         private static string FindRoot()
