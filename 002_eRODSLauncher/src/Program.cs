@@ -468,7 +468,7 @@ namespace eRODSLauncher
         private static void LoadERODS()
         {
             var bin = Path.Combine(appDataPath, "bin");
-            var update = Path.Combine(appDataPath, "update");
+            var update = Path.Combine(appDataPath, "Update");
             var eRODSSource = Path.Combine(appBasePath, "eRODS");
 
             if (!Directory.Exists(bin) || !File.Exists(Path.Combine(bin, "eRODS.exe")))
@@ -506,6 +506,7 @@ namespace eRODSLauncher
         /// </summary>
         static void Main(string[] args)
         {
+            CheckInlineArgs();
             // Only the first real argument is checked for "/KILLPARENT", and the comparison is
             // case-sensitive. The parent is killed before any other work is done.
             if (Environment.GetCommandLineArgs().Length > 1 && Environment.GetCommandLineArgs()[1] == "/KILLPARENT")
