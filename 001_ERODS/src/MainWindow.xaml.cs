@@ -179,7 +179,7 @@ namespace ERODS
         }
         void IsWSERODOpen(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = (VM.ERODLoaded || VM.ERODError) && VM.EROD.ELDSource == ELDSource.ERODS;
+            e.CanExecute = (VM.ERODLoaded || VM.ERODError) && VM.EROD.ELDSource == ELDSource.ERODs;
         }
         void IsLoggedIn(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -431,7 +431,7 @@ namespace ERODS
                     bool success = Utility.RunAndCatch(() =>
                     {
                         EROD tmp = LANMEMEX.ELD.Models.CSV.File.FromPath(choofdlog.FileName, _val, _vend).ToEROD();
-                        if (tmp.ValidationStatus != ValidationStatus.Fail)
+                        if (tmp.ValidationStatus != ValidationStatus.Error)
                         {
                             tmp.AnalyzeELDOutputFile(_val, _hos);
                             tmp.LoadLocationDescriptions(_loc);

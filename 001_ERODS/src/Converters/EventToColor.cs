@@ -17,17 +17,17 @@ namespace ERODS.Converters
             {
                 switch ((value as Event).EventType)
                 {
-                    case EventType.EnginePowerUpShutDown:
+                    case EventType.EnginePower:
                         // FindResource throws if the key is missing, so each key must exist in
                         // application resources.
                         return Application.Current.FindResource("engine");
                     case EventType.IntermediateLog:
                         return Application.Current.FindResource("intermediateLog");
-                    case EventType.YardMove:
+                    case EventType.EventEffectingRecordOfDutyStatus:
                         return Application.Current.FindResource("pcYM");
                     case EventType.DutyStatusChange:
                         return Application.Current.FindResource("dutyStatusChange");
-                    case EventType.Login:
+                    case EventType.LoginLogout:
                         return Application.Current.FindResource("loginLogout");
                     // Event types without a colour resource get null, leaving the target property
                     // unset.

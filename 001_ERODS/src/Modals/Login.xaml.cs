@@ -12,11 +12,9 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using Telerik.Windows.Controls;
 using ERODS.Util;
-using ERODS.Service;
 using System.ServiceModel.Web;
 using System.ServiceModel;
 using System.ServiceModel.Security;
-using LANMEMEX.ELD.Data.LocalDataService;
 using LANMEMEX.ELD.Models.eRODS;
 
 namespace ERODS.Modals
@@ -188,6 +186,14 @@ namespace ERODS.Modals
         {
             userId.Focus();
             troubleMessage.Visibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot bind its password, so each change is copied to the view model.
+        /// </summary>
+        private void Password_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            VM.Password = ((PasswordBox)sender).Password;
         }
 
         private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)

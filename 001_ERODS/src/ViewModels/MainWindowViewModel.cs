@@ -120,8 +120,8 @@ namespace ERODS.ViewModels
         /// A record with Invalid validation status counts as an error, not as loaded; with no
         /// record both flags are false.
         /// </summary>
-        public bool ERODLoaded => erod != null && erod.ValidationStatus != ValidationStatus.Invalid;
-        public bool ERODError => erod != null && erod.ValidationStatus == ValidationStatus.Invalid;
+        public bool ERODLoaded => erod != null && erod.ValidationStatus != ValidationStatus.Error;
+        public bool ERODError => erod != null && erod.ValidationStatus == ValidationStatus.Error;
 
         public bool HasCoDriver => EROD != null && EROD.CoDriver != null && !string.IsNullOrWhiteSpace(EROD.CoDriver.ELDUserName);
         public bool UserLoggedIn => user != null;
@@ -236,18 +236,18 @@ namespace ERODS.ViewModels
         public IEnumerable<TimeSpan> Hours => Enumerable.Range(0, 24).Select(x => new TimeSpan(x, 0, 0));
 
         /// <summary>
-        /// Visibility per event type. OtherDutyStatus and UnknownEvent start hidden and have no
+        /// Visibility per event type. DriverCertification and NoEvent start hidden and have no
         /// toggle property, so they stay hidden.
         /// </summary>
         readonly Dictionary<EventType, bool> displayEventTypesStatuses = new Dictionary<EventType, bool>()
         {
-            {EventType.OtherDutyStatus, false},
+            {EventType.DriverCertification, false},
             {EventType.DutyStatusChange, true},
             {EventType.EnginePower, true},
-            {EventType.PCYM, true},
+            {EventType.EventEffectingRecordOfDutyStatus, true},
             {EventType.IntermediateLog, true},
-            {EventType.Login, true},
-            {EventType.UnknownEvent, false}
+            {EventType.LoginLogout, true},
+            {EventType.NoEvent, false}
         };
         public Dictionary<EventType, bool> DisplayEventTypesStatuses => displayEventTypesStatuses;
         public bool DisplayDutyStatusChange
@@ -272,10 +272,10 @@ namespace ERODS.ViewModels
         }
         public bool DisplayLogins
         {
-            get => displayEventTypesStatuses[EventType.Login];
+            get => displayEventTypesStatuses[EventType.LoginLogout];
             set
             {
-                displayEventTypesStatuses[EventType.Login] = value;
+                displayEventTypesStatuses[EventType.LoginLogout] = value;
                 NotifyPropertyChanged("DisplayLogins");
                 NotifyPropertyChanged("DisplayEventTypesStatuses");
             }
@@ -292,10 +292,10 @@ namespace ERODS.ViewModels
         }
         public bool DisplayPCYM
         {
-            get => displayEventTypesStatuses[EventType.PCYM];
+            get => displayEventTypesStatuses[EventType.EventEffectingRecordOfDutyStatus];
             set
             {
-                displayEventTypesStatuses[EventType.PCYM] = value;
+                displayEventTypesStatuses[EventType.EventEffectingRecordOfDutyStatus] = value;
                 NotifyPropertyChanged("DisplayPCYM");
                 NotifyPropertyChanged("DisplayEventTypesStatuses");
             }
@@ -357,7 +357,7 @@ namespace ERODS.ViewModels
         }
         public DateTime LastPoll { get; set; }
 
-        HOSRuleSet activeRuleSet = HOSRuleSet.Property_80Hr7Day;
+        HOSRuleSet activeRuleSet = HOSRuleSet.Property;
         public HOSRuleSet ActiveRuleSet
         {
             get
@@ -384,17 +384,17 @@ namespace ERODS.ViewModels
         {
             get
             {
-                return ActiveRuleSet == HOSRuleSet.Property_80Hr7Day;
+                return ActiveRuleSet == HOSRuleSet.Property;
             }
             set
             {
                 if (value)
                 {
-                    ActiveRuleSet = HOSRuleSet.Property_80Hr7Day;
+                    ActiveRuleSet = HOSRuleSet.Property;
                 }
                 else
                 {
-                    ActiveRuleSet = HOSRuleSet.Passenger_70Hr8Day;
+                    ActiveRuleSet = HOSRuleSet.Passenger;
                 }
             }
         }
@@ -403,19 +403,27 @@ namespace ERODS.ViewModels
         {
             get
             {
-                return ActiveRuleSet == HOSRuleSet.Passenger_70Hr8Day;
+                return ActiveRuleSet == HOSRuleSet.Passenger;
             }
             set
             {
                 if (value)
                 {
-                    ActiveRuleSet = HOSRuleSet.Passenger_70Hr8Day;
+                    ActiveRuleSet = HOSRuleSet.Passenger;
                 }
                 else
                 {
-                    ActiveRuleSet = HOSRuleSet.Property_80Hr7Day;
+                    ActiveRuleSet = HOSRuleSet.Property;
                 }
             }
+        }
+
+        /// <summary>
+        /// Tells every binding that all properties changed, so the views read them again.
+        /// </summary>
+        public void ForceRefresh()
+        {
+            NotifyPropertyChanged(string.Empty);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Device.Location;
+using System.IO;
 
 namespace LANMEMEX.ELD.Infrastructure
 {
@@ -76,6 +77,31 @@ namespace LANMEMEX.ELD.Infrastructure
         public static string ToDBFlag(this bool value)
         {
             return value ? "Y" : "N";
+        }
+
+        public static string ToYesNo(this bool value)
+        {
+            return value ? "Yes" : "No";
+        }
+
+        /// <summary>
+        /// A time of day in the short time pattern, e.g. 6:30 PM.
+        /// </summary>
+        public static string ToShortTimeOfDay(this TimeSpan time)
+        {
+            return DateTime.Today.Add(time).ToShortTimeString();
+        }
+
+        /// <summary>
+        /// Replaces each character that a file name cannot hold with an underscore.
+        /// </summary>
+        public static string MakeCleanFilename(string fileName)
+        {
+            foreach (var c in Path.GetInvalidFileNameChars())
+            {
+                fileName = fileName.Replace(c, '_');
+            }
+            return fileName;
         }
     }
 }

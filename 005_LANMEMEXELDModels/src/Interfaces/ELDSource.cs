@@ -28,5 +28,11 @@ namespace LANMEMEX.ELD.Models.Interfaces
 
         [EnumMember]
         Unknown = 5,
+
+        /// <summary>
+        /// Opened from an ELD output file on disk.
+        /// </summary>
+        [EnumMember]
+        ELDFile = 6,
     }
 }

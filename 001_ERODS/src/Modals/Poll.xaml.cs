@@ -1,0 +1,26 @@
+using ERODS.ViewModels;
+using System.Windows;
+
+namespace ERODS.Modals
+{
+    /// <summary>
+    /// The HOS logs sent to the official's code; opening one loads it into the main window.
+    /// </summary>
+    public partial class Poll : ResultsWindow
+    {
+        public PollResultsViewModel VM
+        {
+            get { return (PollResultsViewModel)DataContext; }
+        }
+
+        public Poll()
+        {
+            InitializeComponent();
+        }
+
+        private void Refresh_Click(object sender, RoutedEventArgs e)
+        {
+            Query(VM.Update, "Polling the eRODS portal");
+        }
+    }
+}
