@@ -135,6 +135,21 @@ namespace eRODS.Tests
         }
 
         [Fact]
+        public void RecordInErrorLoadsWithItsMessagesAndCanBeSaved()
+        {
+            var client = Client();
+            client.SubmitEROD(new SubmitERODRequest { ELDFileBody = File.ReadAllText(OpenFileTests.DataFile("ELD_damaged.csv")), ELDFileComment = "SO1234", ELDFilename = "damaged.csv" });
+            var id = SearchByCode(client, "SO1234").Single(x => x.ValidationStatus == ValidationStatus.Error).Id.Value;
+
+            // What the error view lists, and what Save original needs.
+            var erod = client.GetEROD(new GetERODRequest { Id = id }).EROD;
+            Assert.Equal(ValidationStatus.Error, erod.ValidationStatus);
+            Assert.Contains(erod.FileValidationMessages, x => x.Line == 16 && x.Message.StartsWith("Line data check value 00 is not correct"));
+            Assert.Equal(LANMEMEX.ELD.Models.Interfaces.ELDSource.ERODs, erod.ELDSource);
+            Assert.Equal("damaged.csv", client.GetELDOutputFile(new GetERODRequest { Id = erod.Id.Value }).FileName);
+        }
+
+        [Fact]
         public void OriginalFileComesBackUnchanged()
         {
             var client = Client();

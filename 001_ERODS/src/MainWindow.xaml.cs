@@ -467,7 +467,7 @@ namespace ERODS
         void Poll(object sender, ExecutedRoutedEventArgs e)
         {
             poll.VM.SOCode = VM.LookupKey;
-            poll.VM.Results = new List<Header>();
+            poll.VM.Results = new List<LANMEMEX.ELD.Models.Header>();
             bool success = Utility.RunAndCatch(() =>
             {
                 poll.VM.Update();

@@ -2,7 +2,6 @@ using LANMEMEX.ELD.Models;
 using LANMEMEX.ELD.Models.eRODS;
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Threading.Tasks;
 
 namespace LANMEMEX.ELD.Infrastructure.ServiceAccess
@@ -16,22 +15,6 @@ namespace LANMEMEX.ELD.Infrastructure.ServiceAccess
 	public partial class ERODSServiceClient : ClientBase<IERODSService>, IERODSService
 	{
 		public ERODSServiceClient()
-		{
-		}
-
-		public ERODSServiceClient(string endpointConfigurationName) : base(endpointConfigurationName)
-		{
-		}
-
-		public ERODSServiceClient(string endpointConfigurationName, string remoteAddress) : base(endpointConfigurationName, remoteAddress)
-		{
-		}
-
-		public ERODSServiceClient(string endpointConfigurationName, EndpointAddress remoteAddress) : base(endpointConfigurationName, remoteAddress)
-		{
-		}
-
-		public ERODSServiceClient(Binding binding, EndpointAddress remoteAddress) : base(binding, remoteAddress)
 		{
 		}
 

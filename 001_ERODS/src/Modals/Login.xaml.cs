@@ -136,6 +136,7 @@ namespace ERODS.Modals
                         VM.Parent.WSClient = service_client;
                         VM.UserID = "";
                         VM.Password = "";
+                        passwordBox.Clear();
                         VM.ErrorMessage = "";
                         // Owner must be a MainWindow or the cast throws after the dialog has
                         // closed.
@@ -178,6 +179,7 @@ namespace ERODS.Modals
         {
             VM.UserID = "";
             VM.Password = "";
+            passwordBox.Clear();
             VM.ErrorMessage = "";
             this.Close();            
         }       

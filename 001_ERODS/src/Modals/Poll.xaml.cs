@@ -1,5 +1,4 @@
 using ERODS.ViewModels;
-using System.Windows;
 
 namespace ERODS.Modals
 {
@@ -16,11 +15,6 @@ namespace ERODS.Modals
         public Poll()
         {
             InitializeComponent();
-        }
-
-        private void Refresh_Click(object sender, RoutedEventArgs e)
-        {
-            Query(VM.Update, "Polling the eRODS portal");
         }
     }
 }

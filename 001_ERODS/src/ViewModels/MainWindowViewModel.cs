@@ -101,12 +101,14 @@ namespace ERODS.ViewModels
                 return erod;
             }
             // SelectedDayIndex is reset to 0 after the new record is stored, so the first day is
-            // selected and its earliest event becomes the selected event.
+            // selected and its earliest event becomes the selected event. A record in error was
+            // not analysed and has no days to show, so it clears the day (-1).
             set
             {
                 erod = value;
                 NotifyPropertyChanged("EROD");
-                SelectedDayIndex = 0;
+                SelectedDayIndex = ERODError ? -1 : 0;
+                NotifyPropertyChanged("HasCoDriver");
                 NotifyPropertyChanged("AllEvents");
                 NotifyPropertyChanged("CMVs");
                 NotifyPropertyChanged("ELDUsers");
@@ -117,7 +119,7 @@ namespace ERODS.ViewModels
         }
 
         /// <summary>
-        /// A record with Invalid validation status counts as an error, not as loaded; with no
+        /// A record with Error validation status counts as an error, not as loaded; with no
         /// record both flags are false.
         /// </summary>
         public bool ERODLoaded => erod != null && erod.ValidationStatus != ValidationStatus.Error;
