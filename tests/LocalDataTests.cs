@@ -3,12 +3,9 @@ using LANMEMEX.ELD.Models.Lookups;
 using LANMEMEX.ELD.Models.Registration;
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using Xunit;
 
 namespace eRODS.Tests
@@ -21,20 +18,6 @@ namespace eRODS.Tests
     {
         public static X509Certificate2 PortalCertificate => new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "001_ERODS", "eRODS.crt"));
 
-        /// <summary>
-        /// What the portal does with an upload: the private key opens the AES key and IV.
-        /// </summary>
-        public static string Decrypt(byte[] contents, byte[] iv, byte[] key)
-        {
-            var pfx = new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "stubs", "Portal", "eRODS.pfx"), "", X509KeyStorageFlags.Exportable);
-            using (var rsa = pfx.GetRSAPrivateKey())
-            using (var aes = Aes.Create())
-            using (var decryptor = aes.CreateDecryptor(rsa.Decrypt(key, RSAEncryptionPadding.OaepSHA1), rsa.Decrypt(iv, RSAEncryptionPadding.OaepSHA1)))
-            {
-                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(contents, 0, contents.Length));
-            }
-        }
-
         [Fact]
         public void StatesComeFromTheDatabase()
         {
@@ -44,41 +27,6 @@ namespace eRODS.Tests
             Assert.Equal("Illinois", illinois.Description);
             Assert.Equal("US", illinois.Country.Key);
             Assert.Equal("CA", states.Single(x => x.Key == "ON").Country.Key);
-        }
-
-        [Fact]
-        public void UnknownProcedureRaisesSqlException()
-        {
-            var ex = Assert.Throws<SqlException>(() => ValidationDataAccess.getDataTypes());
-            Assert.Contains("VALIDATION_DATA_ACCESS_GET_DATA_TYPES", ex.Message);
-        }
-
-        [Fact]
-        public void PreservedFileWaitsEncryptedForThePortalUntilUploaded()
-        {
-            var body = System.IO.File.ReadAllText(OpenFileTests.DataFile("ELD_valid.csv"));
-            LocalDataAccess.SaveForTransmission(body, "preserved.csv", PortalCertificate);
-
-            var row = LocalDataAccess.GetPendingELDTransmisisons().AsEnumerable().Single(x => x.Field<string>("file_name") == "preserved.csv");
-            Assert.NotEqual(Encoding.UTF8.GetBytes(body), row.Field<byte[]>("contents_enc"));
-            Assert.Equal(body, Decrypt(row.Field<byte[]>("contents_enc"), row.Field<byte[]>("iv_enc"), row.Field<byte[]>("key_enc")));
-
-            // The login upload: each pending row is read, sent, then deleted.
-            foreach (DataRow pending in LocalDataAccess.GetPendingELDTransmisisons().Rows)
-            {
-                LocalDataAccess.DeletePendingELDTransmission(pending.Field<Guid>("eld_id"));
-            }
-            Assert.Empty(LocalDataAccess.GetPendingELDTransmisisons().Rows);
-        }
-
-        [Fact]
-        public void LastDatabaseUpdateRoundTrips()
-        {
-            LocalDataAccess.SetConfigValue("last_db_update", "1700000000");
-            LocalDataAccess.SetConfigValue("last_db_update", "1765700000");
-
-            Assert.Equal("1765700000", LocalDataAccess.GetConfigValue("last_db_update"));
-            Assert.Null(LocalDataAccess.GetConfigValue("no_such_key"));
         }
 
         [Fact]

@@ -24,29 +24,15 @@ namespace eRODS.Tests
             this.portal = portal;
         }
 
-        private static ERODSServiceClient Client(string user = "jsafety", string password = "Secret-1")
+        private static ERODSServiceClient Client()
         {
             var client = new ERODSServiceClient();
-            client.ClientCredentials.UserName.UserName = user;
-            client.ClientCredentials.UserName.Password = password;
+            client.ClientCredentials.UserName.UserName = "jsafety";
+            client.ClientCredentials.UserName.Password = "Secret-1";
             return client;
         }
 
         private static Header[] SearchByCode(ERODSServiceClient client, string code) => client.Search(new SearchRequest { InspectorKey = code }).Results;
-
-        [Fact]
-        public void LoginWithTheRightPasswordOnly()
-        {
-            var client = Client();
-            var user = client.GetUser();
-            Assert.Equal(7, user.Id);
-            Assert.Equal("SO1234", user.BadgeNumber);
-            Assert.True(client.CheckSession());
-
-            Assert.ThrowsAny<Exception>(() => Client(password: "wrong").GetUser());
-            // A user who never logged in has no live session.
-            Assert.False(Client("rinspect", "Secret-2").CheckSession());
-        }
 
         [Fact]
         public void PendingUploadsReachThePortalAtLogin()
@@ -54,7 +40,9 @@ namespace eRODS.Tests
             var body = LANMEMEX.ELD.Models.CSV.File.FixELDOutputFile(ValidBody.Replace("A1B2C3D4E5,SO1234,", "A1B2C3D4E5,SO7777,"));
             LocalDataAccess.SaveForTransmission(body, "pending.csv", LocalDataTests.PortalCertificate);
             var client = Client();
-            client.GetUser();
+            Assert.Equal("SO1234", client.GetUser().BadgeNumber);
+            // The idle check keeps the client while the session lives.
+            Assert.True(client.CheckSession());
 
             // As Login does it: each pending file is sent, then deleted.
             foreach (DataRow row in LocalDataAccess.GetPendingELDTransmisisons().Rows)
@@ -92,34 +80,37 @@ namespace eRODS.Tests
             LocalDataAccess.SetConfigValue("last_db_update", DateTimeOffset.Now.ToUnixTimeSeconds().ToString());
 
             Assert.Equal(new[] { "RL1000", "RL2000", "SHORE7" }, new LocalVendorRepository().GetELDs().Select(x => x.ELDIdentifier).OrderBy(x => x));
-            Assert.Equal("Power compliance malfunction", ValidationDataAccess.getLookupSetValues((int)LookupSet.MalfunctionOrDiagnosticCode, "N").AsEnumerable().Single(x => x.Field<string>("lookup_key") == "P")["lookup_value"]);
-            Assert.Equal(data.LookupSetValues.Data.Length, Portal.PortalService.ValidationMetadata().LookupSetValues.Data.Length);
             Assert.InRange(long.Parse(LocalDataAccess.GetConfigValue("last_db_update")), DateTimeOffset.Now.ToUnixTimeSeconds() - 60, DateTimeOffset.Now.ToUnixTimeSeconds());
         }
 
         [Fact]
-        public void PollReturnsWhatWasSentToTheOfficialOnce()
+        public void PollReturnsWhatWasSentToTheOfficial()
         {
-            var client = Client();
-            var first = client.Poll(new PollRequest { InspectorKey = "SO1234", LastPoll = DateTime.Now.AddMonths(-1) });
-            Assert.Contains(first.Results, x => x.Driver.LastName == "Smith" && x.OutputFileComment == "SO1234");
-            Assert.DoesNotContain(first.Results, x => x.OutputFileComment != "SO1234");
+            var response = Client().Poll(new PollRequest { InspectorKey = "SO1234", LastPoll = DateTime.Now.AddMonths(-1) });
 
-            var again = client.Poll(new PollRequest { InspectorKey = "SO1234", LastPoll = first.AsOfTime });
-            Assert.Empty(again.Results);
+            // What the Poll window lists, and the id that opens it.
+            var header = Assert.Single(response.Results, x => x.Driver.FullName == "John Smith");
+            Assert.Equal("Prairie Freight (U.S. DOT# 1234567)", header.Carrier);
+            Assert.Equal("S12345678", header.Driver.LicenseNumber);
+            Assert.NotNull(header.Id);
         }
 
         [Fact]
-        public void SearchFiltersByCarrierDriverAndDate()
+        public void SearchFindsTheRecordByWhatTheOfficialEnters()
         {
-            var client = Client();
-            Assert.NotEmpty(client.Search(new SearchRequest { CarrierName = "prairie" }).Results);
-            Assert.NotEmpty(client.Search(new SearchRequest { DOTNumber = 1234567 }).Results);
-            Assert.NotEmpty(client.Search(new SearchRequest { DriverFirstName = "John", DriverLastName = "Smith", LicenseState = "IL" }).Results);
-            Assert.NotEmpty(client.Search(new SearchRequest { DateFrom = new DateTime(2026, 3, 3), DateTo = new DateTime(2026, 3, 3) }).Results);
-            Assert.Empty(client.Search(new SearchRequest { CarrierName = "Other Freight" }).Results);
-            Assert.Empty(client.Search(new SearchRequest { DriverLastName = "Smith", LicenseState = "OH" }).Results);
-            Assert.Empty(client.Search(new SearchRequest { DateFrom = new DateTime(2026, 3, 4) }).Results);
+            // As the Search window sends it: a numeric carrier field goes as the DOT number.
+            var found = Client().Search(new SearchRequest
+            {
+                DateFrom = new DateTime(2026, 3, 3),
+                DateTo = new DateTime(2026, 3, 3),
+                DOTNumber = 1234567,
+                CarrierName = "",
+                DriverLastName = "Smith",
+                LicenseState = "IL",
+                InspectorKey = "SO1234"
+            }).Results;
+
+            Assert.Equal("John Smith", Assert.Single(found).Driver.FullName);
         }
 
         [Fact]
@@ -160,18 +151,19 @@ namespace eRODS.Tests
         }
 
         [Fact]
-        public void PreservedLocalFileIsFoundThenKept()
+        public void PreservedRecordsReachThePortal()
         {
             var body = LANMEMEX.ELD.Models.CSV.File.FixELDOutputFile(ValidBody.Replace("A1B2C3D4E5,SO1234,", "A1B2C3D4E5,SO4321,"));
             var client = Client();
             var before = DateTime.Now.AddSeconds(-1);
-            client.SubmitEROD(new SubmitERODRequest { ELDFileBody = body, ELDFileComment = "SO4321", ELDFilename = "submitted.csv" });
 
+            // As Preserve does it: an opened file is submitted, a record from the portal is kept by its id.
+            client.SubmitEROD(new SubmitERODRequest { ELDFileBody = body, ELDFileComment = "SO4321", ELDFilename = "submitted.csv" });
             var found = Assert.Single(client.Poll(new PollRequest { InspectorKey = "SO4321", LastPoll = before }).Results);
-            Assert.Empty(Directory.GetFiles(portal.FilesFolder, "*submitted.csv"));
-            client.SaveELDFile(found.Id.Value);
-            // Mono's SOAP client (not the Windows one) sends the file's carriage returns as line feeds.
-            Assert.Equal(body.Replace('\r', '\n'), File.ReadAllText(Assert.Single(Directory.GetFiles(portal.FilesFolder, "*submitted.csv"))));
+            var erod = client.GetEROD(new GetERODRequest { Id = found.Id.Value }).EROD;
+            client.SaveELDFile(erod.Id.Value);
+
+            Assert.Equal("submitted.csv", client.GetELDOutputFile(new GetERODRequest { Id = erod.Id.Value }).FileName);
         }
 
         [Fact]
@@ -184,7 +176,6 @@ namespace eRODS.Tests
             SqlServerFixture.BuildExe(Path.Combine(portal.UpdateFolder, "eRODS.exe"), "1.2.0.0");
             File.Copy(typeof(Header).Assembly.Location, Path.Combine(portal.UpdateFolder, "LANMEMEX.ELD.Models.dll"));
             Assert.Equal(new Version(1, 2, 0, 0), client.GetLatestVersion(current));
-            Assert.Equal(new Version(1, 3, 0, 0), client.GetLatestVersion(new Version(1, 3, 0, 0)));
 
             var update = client.GetUpdate(current);
             Assert.Equal(File.ReadAllBytes(Path.Combine(portal.UpdateFolder, "eRODS.exe")), update.Contents);

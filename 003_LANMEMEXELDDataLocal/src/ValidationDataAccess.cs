@@ -608,7 +608,7 @@ namespace LANMEMEX.ELD.Data.Local
             object[] Value = new object[0];
             return Execute_SP_DataTable(SP, Param, ParamType, Value);
         }
-    
+
         // registered ELDs and their providers
         public static string getEldProviderName(string pEldRegistrationId)
         {
@@ -643,5 +643,5 @@ namespace LANMEMEX.ELD.Data.Local
             object[] Value = new object[] { pEldRegistrationId, pEldId, pCertificate, pCheckExpiration, pCheckSuspension, pCheckRevocation, pCheckDecertification };
             return Execute_SP_DataTable(SP, Param, ParamType, Value).Rows[0][0];
         }
-}
+    }
 }

@@ -6,51 +6,61 @@
 //   SqlServer serve <port> <database file>
 //   SqlServer create <script file> <database file>
 using Microsoft.Data.Sqlite;
+using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
+using System.Threading;
 
-namespace SqlServerStandIn;
-
-public static class Program
+namespace SqlServerStandIn
 {
-    public static int Main(string[] args)
+    public static class Program
     {
-        if (args.Length == 3 && args[0] == "create")
+        public static int Main(string[] args)
         {
-            if (File.Exists(args[2])) File.Delete(args[2]);
-            using var db = Open(args[2]);
-            using var cmd = db.CreateCommand();
-            cmd.CommandText = File.ReadAllText(args[1]);
-            cmd.ExecuteNonQuery();
-            return 0;
-        }
-        if (args.Length == 3 && args[0] == "serve")
-        {
-            var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[1]));
-            listener.Start();
-            Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{args[1]}, serving {args[2]}");
-            while (true)
+            if (args.Length == 3 && args[0] == "create")
             {
-                var client = listener.AcceptTcpClient();
-                new Thread(() => new TdsSession(client, args[2]).Run()) { IsBackground = true }.Start();
+                if (File.Exists(args[2]))
+                {
+                    File.Delete(args[2]);
+                }
+                using (var db = Open(args[2]))
+                using (var cmd = db.CreateCommand())
+                {
+                    cmd.CommandText = File.ReadAllText(args[1]);
+                    cmd.ExecuteNonQuery();
+                }
+                return 0;
             }
+            if (args.Length == 3 && args[0] == "serve")
+            {
+                var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[1]));
+                listener.Start();
+                Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{args[1]}, serving {args[2]}");
+                while (true)
+                {
+                    var client = listener.AcceptTcpClient();
+                    new Thread(() => new TdsSession(client, args[2]).Run()) { IsBackground = true }.Start();
+                }
+            }
+            Console.Error.WriteLine("usage: SqlServer serve <port> <database file> | SqlServer create <script file> <database file>");
+            return 2;
         }
-        Console.Error.WriteLine("usage: SqlServer serve <port> <database file> | SqlServer create <script file> <database file>");
-        return 2;
-    }
 
-    /// <summary>
-    /// A connection whose schema ELD is the database file, so "ELD.TABLE" names its tables.
-    /// </summary>
-    public static SqliteConnection Open(string file)
-    {
-        var db = new SqliteConnection("Data Source=:memory:");
-        db.Open();
-        using var cmd = db.CreateCommand();
-        cmd.CommandText = "ATTACH DATABASE @file AS ELD; PRAGMA busy_timeout = 10000;";
-        cmd.Parameters.AddWithValue("@file", Path.GetFullPath(file));
-        cmd.ExecuteNonQuery();
-        return db;
+        /// <summary>
+        /// A connection whose schema ELD is the database file, so "ELD.TABLE" names its tables.
+        /// </summary>
+        public static SqliteConnection Open(string file)
+        {
+            var db = new SqliteConnection("Data Source=:memory:");
+            db.Open();
+            using (var cmd = db.CreateCommand())
+            {
+                cmd.CommandText = "ATTACH DATABASE @file AS ELD; PRAGMA busy_timeout = 10000;";
+                cmd.Parameters.AddWithValue("@file", Path.GetFullPath(file));
+                cmd.ExecuteNonQuery();
+            }
+            return db;
+        }
     }
 }
