@@ -1,5 +1,8 @@
 using LANMEMEX.ELD.Infrastructure;
 using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -10,8 +13,10 @@ namespace eRODS.Tests
 {
     /// <summary>
     /// The launcher's jobs: the built launcher runs as a process with a home folder of its own, from
-    /// a copy of its install, and the tests read the folders and files it leaves.
+    /// a copy of its install, and the tests read the folders and files it leaves. Its config points
+    /// at the tests' SQL Server stand-in.
     /// </summary>
+    [Collection("database")]
     public sealed class LauncherTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), $"eRODS-launcher-{Guid.NewGuid():N}");
@@ -27,7 +32,7 @@ namespace eRODS.Tests
 
         private string UserDB => Path.Combine(AppData, "DB");
 
-        private void Launch()
+        private int Launch()
         {
             var start = new ProcessStartInfo("mono", $"\"{Path.Combine(Install, "eRODSLauncher.exe")}\"") { UseShellExecute = false, WorkingDirectory = root, RedirectStandardError = true };
             start.EnvironmentVariables["HOME"] = Path.Combine(root, "home");
@@ -37,6 +42,23 @@ namespace eRODS.Tests
             {
                 launcher.StandardError.ReadToEnd();
                 Assert.True(launcher.WaitForExit(60000));
+                return launcher.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// Calls a stored procedure on the user's database file through the stand-in, as eRODS does.
+        /// </summary>
+        private DataTable Call(string procedure, params SqlParameter[] parameters)
+        {
+            var connection = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString) { AttachDBFilename = Path.Combine(UserDB, "ELD.mdf"), Pooling = false };
+            using (var adapter = new SqlDataAdapter("[ELD]." + procedure, connection.ConnectionString))
+            {
+                adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
+                adapter.SelectCommand.Parameters.AddRange(parameters);
+                var result = new DataTable();
+                adapter.Fill(result);
+                return result;
             }
         }
 
@@ -111,6 +133,27 @@ namespace eRODS.Tests
             Assert.Equal(new Version(1, 2, 0, 0), VersionOf(Path.Combine(AppData, "bin", "eRODS.exe")));
             Assert.False(Directory.Exists(Path.Combine(AppData, "Update")));
             Assert.Single(Directory.GetDirectories(AppData, "bin_*"));
+        }
+
+        [Fact]
+        public void NewDatabaseVersionKeepsTheSavedCodeAndPendingFiles()
+        {
+            SqlServerFixture.BuildExe(Path.Combine(Install, "eRODS", "eRODS.exe"), "1.0.0.0");
+            Launch();
+            var eldId = Guid.NewGuid();
+            Call("LOCAL_DATA_ACCESS_SET_SO_CODE", new SqlParameter("P_USER_ID", 7), new SqlParameter("P_SO_CODE", "SO7777"));
+            Call("LOCAL_DATA_ACCESS_SAVE_FOR_TRANSMISSION", new SqlParameter("P_ELD_ID", eldId), new SqlParameter("P_FILE_NAME", "pending.csv"),
+                new SqlParameter("P_CONTENTS_ENC", new byte[] { 1, 2, 3 }), new SqlParameter("P_IV_ENC", new byte[] { 4 }), new SqlParameter("P_KEY_ENC", new byte[] { 5 }));
+            File.WriteAllText(Path.Combine(Install, "eRODS", "DB", "DB_Version.txt"), "20991231235959");
+
+            // The launcher goes on to start eRODS.
+            Assert.Equal(0, Launch());
+
+            Assert.Equal("20991231235959", File.ReadAllText(Path.Combine(UserDB, "DB_Version.txt")));
+            Assert.Equal("SO7777", Call("LOCAL_DATA_ACCESS_GET_SO_CODE", new SqlParameter("P_USER_ID", 7)).Rows[0]["so_code"]);
+            var pending = Call("LOCAL_DATA_ACCESS_GET_PENDING_OUTPUT_FILES").AsEnumerable().Single();
+            Assert.Equal(eldId, pending.Field<Guid>("eld_id"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, pending.Field<byte[]>("contents_enc"));
         }
     }
 }

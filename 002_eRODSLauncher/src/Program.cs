@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
@@ -279,13 +280,13 @@ namespace eRODSLauncher
             // identifiers.
             string[] TableNames = { "USER_SO_CODE", "PENDING_OUTPUT_FILES" };
             
-            string _OldConnectionString = @"Server=(LOCALDB)\ELD_SQL_2014;AttachDbFilename=" 
+            string _OldConnectionString = ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString + ";AttachDbFilename=" 
                 + Path.Combine(_BackupFolderLocation,  @"ELD.MDF") + 
-                ";Initial Catalog=ELD;Integrated Security=True;Connect Timeout=120";
+                ";Initial Catalog=ELD;Connect Timeout=120";
 
-            string _NewConnectionString = @"Server=(LOCALDB)\ELD_SQL_2014;AttachDbFilename="
+            string _NewConnectionString = ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString + ";AttachDbFilename="
                 + Path.Combine(_UserDataDBFileLocation, @"ELD.MDF") +
-                ";Initial Catalog=ELD;Integrated Security=True;Connect Timeout=120";
+                ";Initial Catalog=ELD;Connect Timeout=120";
 
             DataTable dt = new DataTable();
             // A table is copied only when it exists in the old database. If it does not, nothing

@@ -1,8 +1,14 @@
 // Stand-in for SQL Server (the program ships a LocalDB database, and SQL Server cannot run here).
-// A small TDS server on 127.0.0.1 that System.Data.SqlClient logs in to; it answers RPC calls to
-// [ELD].NAME by running the SQLite text that the served database stores for NAME in
-// ELD.SQL_PROCEDURES, with the call's parameters bound by name; a table-valued parameter becomes a
-// temporary table of its name, with the column names that table_columns gives it. No T-SQL batches.
+// A small TDS server on 127.0.0.1 that System.Data.SqlClient logs in to. A session's database is the
+// file that its login names with AttachDbFilename (found as on Windows: backslashes, any case), else
+// the served file. It answers RPC calls to [ELD].NAME by running the SQLite text that the database
+// stores for NAME in ELD.SQL_PROCEDURES, with the call's parameters bound by name; a table-valued
+// parameter becomes a temporary table of its name, with the column names that table_columns gives
+// it. Beyond those it runs only what the launcher sends to carry its tables into a new database
+// version: the table-exists check (through sp_executesql), SELECT * FROM ELD.<table>, ALTER DATABASE
+// ELD SET OFFLINE WITH ROLLBACK IMMEDIATE (ends the other sessions on the file), sys.sp_detach_db ELD
+// (releases the file) and SqlBulkCopy's metadata query, insert bulk and rows (by the columns' names,
+// which SqlBulkCopy chose by position). No other T-SQL.
 //   SqlServer serve <port> <database file>
 //   SqlServer create <script file> <database file>
 using Microsoft.Data.Sqlite;

@@ -10,7 +10,6 @@ using System.Text;
 
 namespace SqlServerStandIn
 {
-
     public sealed class TdsReader
     {
         private readonly byte[] data;

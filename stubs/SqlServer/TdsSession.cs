@@ -7,45 +7,76 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
-
     public sealed class TdsSession
     {
-        private const byte PacketSqlBatch = 1, PacketRpc = 3, PacketReply = 4, PacketAttention = 6, PacketLogin7 = 16, PacketPreLogin = 18;
+        private const byte PacketSqlBatch = 1, PacketRpc = 3, PacketReply = 4, PacketAttention = 6, PacketBulkLoad = 7, PacketLogin7 = 16, PacketPreLogin = 18;
+        private const int SpExecuteSql = 10;
         // Latin1_General_CI_AS
         private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        private static readonly List<TdsSession> Sessions = new List<TdsSession>();
+
+        // The statements that the launcher sends to carry its tables into a new database version,
+        // and those that SqlBulkCopy sends for it.
+        private static readonly Regex TableExists = new Regex(@"^\s*IF\s+EXISTS\s*\(\s*SELECT\s+\*\s+FROM\s+ELD\.INFORMATION_SCHEMA\.TABLES\s+WHERE\s+TABLE_NAME\s*=\s*(@\w+)\s*\)\s*SELECT\s+1\s+ELSE\s+SELECT\s+0\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex SelectTable = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+ELD\.(\w+)\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex SetOffline = new Regex(@"^\s*ALTER\s+DATABASE\s+ELD\s+SET\s+OFFLINE\s+WITH\s+ROLLBACK\s+IMMEDIATE\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex Detach = new Regex(@"^\s*(sys\.)?sp_detach_db\s+ELD\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex BulkTarget = new Regex(@"^\s*select\s+@@trancount;\s*SET\s+FMTONLY\s+ON\s+select\s+\*\s+from\s+ELD\.(\w+)\s+SET\s+FMTONLY\s+OFF\s+exec\s+\.\.sp_tablecollations_\d+\s+N'\[ELD\]\.\[\1\]'\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex InsertBulk = new Regex(@"^\s*insert\s+bulk\s+ELD\.(\w+)\s*\(", RegexOptions.IgnoreCase);
 
         private readonly TcpClient client;
         private readonly NetworkStream stream;
-        private readonly string databaseFile;
+        private string databaseFile;
+        private SqliteConnection db;
+        private string bulkTable;
         private int packetSize = 4096;
 
         public TdsSession(TcpClient client, string databaseFile)
         {
             this.client = client;
             stream = client.GetStream();
-            this.databaseFile = databaseFile;
+            this.databaseFile = Path.GetFullPath(databaseFile);
+        }
+
+        /// <summary>
+        /// The session's database: the file it logged in to, attached again after sp_detach_db
+        /// released it.
+        /// </summary>
+        private SqliteConnection Database
+        {
+            get
+            {
+                if (db == null)
+                {
+                    db = Program.Open(databaseFile);
+                }
+                return db;
+            }
         }
 
         public void Run()
         {
+            lock (Sessions)
+            {
+                Sessions.Add(this);
+            }
             try
             {
-                using (var db = Program.Open(databaseFile))
+                while (ReadMessage(out byte type, out byte[] message))
                 {
-                    while (ReadMessage(out byte type, out byte[] message))
+                    switch (type)
                     {
-                        switch (type)
-                        {
-                            case PacketPreLogin: Send(PreLoginResponse()); break;
-                            case PacketLogin7: Send(Login(message)); break;
-                            case PacketRpc: Send(Rpc(db, message)); break;
-                            case PacketAttention: Send(Done(0xFD, 0x20, 0)); break;
-                            case PacketSqlBatch: Send(Error("The SQL Server stand-in runs stored procedures only, not T-SQL batches.", 0xFD)); break;
-                            default: return;
-                        }
+                        case PacketPreLogin: Send(PreLoginResponse()); break;
+                        case PacketLogin7: Send(Login(message)); break;
+                        case PacketRpc: Send(Rpc(message)); break;
+                        case PacketAttention: Send(Done(0xFD, 0x20, 0)); break;
+                        case PacketSqlBatch: Send(Batch(message)); break;
+                        case PacketBulkLoad: Send(BulkLoad(message)); break;
+                        default: return;
                     }
                 }
             }
@@ -54,7 +85,21 @@ namespace SqlServerStandIn
             }
             finally
             {
+                lock (Sessions)
+                {
+                    Sessions.Remove(this);
+                }
+                Release();
                 client.Close();
+            }
+        }
+
+        private void Release()
+        {
+            if (db != null)
+            {
+                db.Dispose();
+                db = null;
             }
         }
 
@@ -147,6 +192,17 @@ namespace SqlServerStandIn
         private byte[] Login(byte[] login)
         {
             packetSize = Math.Clamp((int)BinaryPrimitives.ReadUInt32LittleEndian(login.AsSpan(8)), 512, 32767);
+            // AttachDbFilename: the session's database is that file.
+            int attachLength = BinaryPrimitives.ReadUInt16LittleEndian(login.AsSpan(84));
+            if (attachLength > 0)
+            {
+                string attach = Encoding.Unicode.GetString(login, BinaryPrimitives.ReadUInt16LittleEndian(login.AsSpan(82)), attachLength * 2);
+                databaseFile = FindFile(attach);
+                if (databaseFile == null)
+                {
+                    return Error($"Unable to open the physical file \"{attach}\".", 0xFD, 5120);
+                }
+            }
             var w = new TdsWriter();
             w.EnvChange(1, TdsWriter.BVarChar("ELD"), TdsWriter.BVarChar("master"));
             w.EnvChange(7, TdsWriter.BVarByte(Collation), TdsWriter.BVarByte(Array.Empty<byte>()));
@@ -163,7 +219,10 @@ namespace SqlServerStandIn
             return w.ToArray();
         }
 
-        private byte[] Rpc(SqliteConnection db, byte[] message)
+        /// <summary>
+        /// A call of a stored procedure, or of sp_executesql with the launcher's table check.
+        /// </summary>
+        private byte[] Rpc(byte[] message)
         {
             string procedure = "";
             var tables = new List<string>();
@@ -172,31 +231,40 @@ namespace SqlServerStandIn
                 var r = new TdsReader(message);
                 r.Skip((int)r.UInt() - 4);  // ALL_HEADERS, whose length counts itself
                 int nameLength = r.UShort();
+                string body = null, tableColumns = null;
                 if (nameLength == 0xFFFF)
                 {
-                    throw new TdsException($"Procedure id {r.UShort()} is not supported.");
-                }
-                procedure = r.UnicodeString(nameLength);
-                r.UShort();  // option flags
-                string name = procedure.Split('.').Last().Trim('[', ']');
-                string body, tableColumns;
-                using (var find = db.CreateCommand())
-                {
-                    find.CommandText = "SELECT body, table_columns FROM ELD.SQL_PROCEDURES WHERE name = @name";
-                    find.Parameters.AddWithValue("@name", name);
-                    using (var found = find.ExecuteReader())
+                    int id = r.UShort();
+                    if (id != SpExecuteSql)
                     {
-                        if (!found.Read())
+                        throw new TdsException($"Procedure id {id} is not supported.");
+                    }
+                    procedure = "sp_executesql";
+                }
+                else
+                {
+                    procedure = r.UnicodeString(nameLength);
+                    using (var find = Database.CreateCommand())
+                    {
+                        find.CommandText = "SELECT body, table_columns FROM ELD.SQL_PROCEDURES WHERE name = @name";
+                        find.Parameters.AddWithValue("@name", procedure.Split('.').Last().Trim('[', ']'));
+                        using (var found = find.ExecuteReader())
                         {
-                            throw new TdsException($"Could not find stored procedure '{procedure}'.", 2812);
+                            if (!found.Read())
+                            {
+                                throw new TdsException($"Could not find stored procedure '{procedure}'.", 2812);
+                            }
+                            body = found.GetString(0);
+                            tableColumns = found.IsDBNull(1) ? null : found.GetString(1);
                         }
-                        body = found.GetString(0);
-                        tableColumns = found.IsDBNull(1) ? null : found.GetString(1);
                     }
                 }
-                using (var cmd = db.CreateCommand())
+                r.UShort();  // option flags
+                using (var cmd = Database.CreateCommand())
                 {
-                    cmd.CommandText = body;
+                    // sp_executesql's first two parameters, without names, are the statement and
+                    // the declaration of the others.
+                    int unnamed = body == null ? 2 : 0;
                     while (r.Remaining > 0 && r.Peek() != 0x80 && r.Peek() != 0xFF)
                     {
                         string paramName = r.UnicodeString(r.Byte()).TrimStart('@');
@@ -205,13 +273,22 @@ namespace SqlServerStandIn
                         if (type.Id == TdsType.Tvp)
                         {
                             tables.Add(paramName);
-                            TdsType.ReadTable(r, db, paramName, TableColumns(tableColumns, paramName));
+                            TdsType.ReadTable(r, Database, paramName, TableColumns(tableColumns, paramName));
+                        }
+                        else if (unnamed > 0)
+                        {
+                            var value = type.ReadValue(r);
+                            if (unnamed-- == 2)
+                            {
+                                body = Statement(value as string);
+                            }
                         }
                         else
                         {
                             cmd.Parameters.AddWithValue("@" + paramName, TdsType.ToSqlite(type.ReadValue(r)));
                         }
                     }
+                    cmd.CommandText = body;
                     foreach (var p in cmd.Parameters.Cast<SqliteParameter>().ToList())
                     {
                         if (body.IndexOf(p.ParameterName, StringComparison.OrdinalIgnoreCase) < 0)
@@ -225,31 +302,7 @@ namespace SqlServerStandIn
                     {
                         if (reader.FieldCount > 0)
                         {
-                            var declared = DeclaredTypes(reader);
-                            var rows = new List<object[]>();
-                            while (reader.Read())
-                            {
-                                var row = new object[reader.FieldCount];
-                                reader.GetValues(row);
-                                rows.Add(row);
-                            }
-                            var columns = Enumerable.Range(0, reader.FieldCount)
-                                .Select(i => TdsType.ForColumn(reader.GetName(i), declared[i], rows.Select(x => x[i]))).ToList();
-                            w.Byte(0x81);
-                            w.UShort((ushort)columns.Count);
-                            foreach (var c in columns)
-                            {
-                                c.WriteMetadata(w);
-                            }
-                            foreach (var row in rows)
-                            {
-                                w.Byte(0xD1);
-                                for (int i = 0; i < columns.Count; i++)
-                                {
-                                    columns[i].WriteValue(w, row[i]);
-                                }
-                            }
-                            w.Bytes(Done(0xFF, 0x10, rows.Count));
+                            WriteResult(w, reader, 0xFF, 0x10);
                         }
                         else
                         {
@@ -273,13 +326,215 @@ namespace SqlServerStandIn
             {
                 foreach (var t in tables)
                 {
-                    using (var drop = db.CreateCommand())
+                    using (var drop = Database.CreateCommand())
                     {
                         drop.CommandText = $"DROP TABLE IF EXISTS temp.\"{t}\"";
                         drop.ExecuteNonQuery();
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The SQLite form of the one statement that comes through sp_executesql: the launcher's
+        /// check that a table exists.
+        /// </summary>
+        private static string Statement(string text)
+        {
+            var exists = TableExists.Match(text ?? "");
+            if (!exists.Success)
+            {
+                throw new TdsException("The SQL Server stand-in runs no such statement: " + text);
+            }
+            return $"SELECT CASE WHEN EXISTS (SELECT * FROM ELD.sqlite_master WHERE type = 'table' AND name = {exists.Groups[1].Value} COLLATE NOCASE) THEN 1 ELSE 0 END";
+        }
+
+        /// <summary>
+        /// A batch: one of the launcher's carry-over statements (see the regular expressions above).
+        /// </summary>
+        private byte[] Batch(byte[] message)
+        {
+            var r = new TdsReader(message);
+            r.Skip((int)r.UInt() - 4);  // ALL_HEADERS
+            string text = r.UnicodeString(r.Remaining / 2);
+            try
+            {
+                var w = new TdsWriter();
+                Match match;
+                if ((match = SelectTable.Match(text)).Success)
+                {
+                    Query(w, $"SELECT * FROM ELD.\"{match.Groups[1].Value}\"", 0);
+                }
+                else if ((match = BulkTarget.Match(text)).Success)
+                {
+                    // @@trancount, the table's columns without rows (FMTONLY), and a row per column
+                    // whose fourth value is its collation: SQLite's columns have none of SQL Server's.
+                    string table = match.Groups[1].Value;
+                    Query(w, "SELECT 0", 0x01);
+                    Query(w, $"SELECT * FROM ELD.\"{table}\" WHERE 0", 0x01);
+                    using (var cmd = Database.CreateCommand())
+                    {
+                        cmd.CommandText = "SELECT cid + 1 AS colid, name, NULL AS tds_collation_100, NULL AS collation_name FROM pragma_table_info(@table, 'ELD') ORDER BY cid";
+                        cmd.Parameters.AddWithValue("@table", table);
+                        using (var reader = cmd.ExecuteReader())
+                        {
+                            WriteResult(w, reader, 0xFD, 0);
+                        }
+                    }
+                }
+                else if ((match = InsertBulk.Match(text)).Success)
+                {
+                    bulkTable = match.Groups[1].Value;
+                    w.Bytes(Done(0xFD, 0, 0));
+                }
+                else if (SetOffline.IsMatch(text))
+                {
+                    // ROLLBACK IMMEDIATE: the other sessions on this database file end.
+                    lock (Sessions)
+                    {
+                        foreach (var other in Sessions.Where(x => x != this && x.databaseFile == databaseFile))
+                        {
+                            other.client.Close();
+                        }
+                    }
+                    w.Bytes(Done(0xFD, 0, 0));
+                }
+                else if (Detach.IsMatch(text))
+                {
+                    Release();
+                    w.Bytes(Done(0xFD, 0, 0));
+                }
+                else
+                {
+                    throw new TdsException("The SQL Server stand-in runs stored procedures and the launcher's carry-over statements only, not this batch: " + text);
+                }
+                return w.ToArray();
+            }
+            catch (Exception ex)
+            {
+                return Error(ex.Message, 0xFD, ex is TdsException t ? t.Number : 50000);
+            }
+        }
+
+        /// <summary>
+        /// The rows that SqlBulkCopy sends after "insert bulk": written into the table by the column
+        /// names of their metadata, which it chose by position.
+        /// </summary>
+        private byte[] BulkLoad(byte[] message)
+        {
+            try
+            {
+                var r = new TdsReader(message);
+                if (bulkTable == null || r.Byte() != 0x81)
+                {
+                    throw new TdsException("A bulk load must follow insert bulk and start with its columns.");
+                }
+                var columns = new List<TdsType>();
+                for (int i = r.UShort(); i > 0; i--)
+                {
+                    r.UInt();  // user type
+                    r.UShort();  // flags
+                    var c = TdsType.Read(r);
+                    c.Name = r.UnicodeString(r.Byte());
+                    columns.Add(c);
+                }
+                int rows = 0;
+                using (var transaction = Database.BeginTransaction())
+                {
+                    while (r.Byte() == 0xD1)
+                    {
+                        using (var insert = Database.CreateCommand())
+                        {
+                            insert.CommandText = $"INSERT INTO ELD.\"{bulkTable}\" ({string.Join(", ", columns.Select(c => $"\"{c.Name}\""))}) VALUES ({string.Join(", ", columns.Select((c, i) => "@p" + i))})";
+                            for (int i = 0; i < columns.Count; i++)
+                            {
+                                insert.Parameters.AddWithValue("@p" + i, TdsType.ToSqlite(columns[i].ReadValue(r)));
+                            }
+                            insert.ExecuteNonQuery();
+                            rows++;
+                        }
+                    }
+                    transaction.Commit();
+                }
+                return Done(0xFD, 0x10, rows);
+            }
+            catch (Exception ex)
+            {
+                return Error(ex.Message, 0xFD, ex is TdsException t ? t.Number : 50000);
+            }
+            finally
+            {
+                bulkTable = null;
+            }
+        }
+
+        /// <summary>
+        /// Runs a query and writes its result set; doneStatus 0x01 tells that more results follow.
+        /// </summary>
+        private void Query(TdsWriter w, string sql, ushort doneStatus)
+        {
+            using (var cmd = Database.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                using (var reader = cmd.ExecuteReader())
+                {
+                    WriteResult(w, reader, 0xFD, doneStatus);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A result set: its columns, typed from their declared SQL types, its rows, and the DONE
+        /// token that counts them.
+        /// </summary>
+        private static void WriteResult(TdsWriter w, SqliteDataReader reader, byte doneToken, ushort doneStatus)
+        {
+            var declared = DeclaredTypes(reader);
+            var rows = new List<object[]>();
+            while (reader.Read())
+            {
+                var row = new object[reader.FieldCount];
+                reader.GetValues(row);
+                rows.Add(row);
+            }
+            var columns = Enumerable.Range(0, reader.FieldCount)
+                .Select(i => TdsType.ForColumn(reader.GetName(i), declared[i], rows.Select(x => x[i]))).ToList();
+            w.Byte(0x81);
+            w.UShort((ushort)columns.Count);
+            foreach (var c in columns)
+            {
+                c.WriteMetadata(w);
+            }
+            foreach (var row in rows)
+            {
+                w.Byte(0xD1);
+                for (int i = 0; i < columns.Count; i++)
+                {
+                    columns[i].WriteValue(w, row[i]);
+                }
+            }
+            w.Bytes(Done(doneToken, (ushort)(doneStatus | 0x10), rows.Count));
+        }
+
+        /// <summary>
+        /// The file that a path of the client's names, found as SQL Server on Windows finds it:
+        /// backslashes separate folders and names match in any case. Null when there is none.
+        /// </summary>
+        private static string FindFile(string path)
+        {
+            string full = Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar));
+            string found = Path.GetPathRoot(full);
+            foreach (var part in full.Substring(found.Length).Split(Path.DirectorySeparatorChar, StringSplitOptions.RemoveEmptyEntries))
+            {
+                found = Directory.Exists(found)
+                    ? Directory.EnumerateFileSystemEntries(found).FirstOrDefault(x => string.Equals(Path.GetFileName(x), part, StringComparison.OrdinalIgnoreCase))
+                    : null;
+                if (found == null)
+                {
+                    return null;
+                }
+            }
+            return File.Exists(found) ? found : null;
         }
 
         /// <summary>
