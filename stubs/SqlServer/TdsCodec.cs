@@ -324,15 +324,23 @@ namespace SqlServerStandIn
             var sent = columns.Where(c => c.Length != -1).ToList();
             while (r.Byte() == 0x01)
             {
-                using (var insert = db.CreateCommand())
+                InsertRow(r, db, $"temp.\"{name}\"", sent);
+            }
+        }
+
+        /// <summary>
+        /// Reads a row's values of the columns and inserts them into the table's columns of those names.
+        /// </summary>
+        public static void InsertRow(TdsReader r, SqliteConnection db, string table, List<TdsType> columns)
+        {
+            using (var insert = db.CreateCommand())
+            {
+                insert.CommandText = $"INSERT INTO {table} ({string.Join(", ", columns.Select(c => $"\"{c.Name}\""))}) VALUES ({string.Join(", ", columns.Select((c, i) => "@p" + i))})";
+                for (int i = 0; i < columns.Count; i++)
                 {
-                    insert.CommandText = $"INSERT INTO temp.\"{name}\" ({string.Join(", ", sent.Select(c => $"\"{c.Name}\""))}) VALUES ({string.Join(", ", sent.Select((c, i) => "@p" + i))})";
-                    for (int i = 0; i < sent.Count; i++)
-                    {
-                        insert.Parameters.AddWithValue("@p" + i, ToSqlite(sent[i].ReadValue(r)));
-                    }
-                    insert.ExecuteNonQuery();
+                    insert.Parameters.AddWithValue("@p" + i, ToSqlite(columns[i].ReadValue(r)));
                 }
+                insert.ExecuteNonQuery();
             }
         }
 

@@ -443,16 +443,8 @@ namespace SqlServerStandIn
                 {
                     while (r.Byte() == 0xD1)
                     {
-                        using (var insert = Database.CreateCommand())
-                        {
-                            insert.CommandText = $"INSERT INTO ELD.\"{bulkTable}\" ({string.Join(", ", columns.Select(c => $"\"{c.Name}\""))}) VALUES ({string.Join(", ", columns.Select((c, i) => "@p" + i))})";
-                            for (int i = 0; i < columns.Count; i++)
-                            {
-                                insert.Parameters.AddWithValue("@p" + i, TdsType.ToSqlite(columns[i].ReadValue(r)));
-                            }
-                            insert.ExecuteNonQuery();
-                            rows++;
-                        }
+                        TdsType.InsertRow(r, Database, $"ELD.\"{bulkTable}\"", columns);
+                        rows++;
                     }
                     transaction.Commit();
                 }
