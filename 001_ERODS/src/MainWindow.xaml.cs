@@ -199,6 +199,7 @@ namespace ERODS
         }
         void About(object sender, ExecutedRoutedEventArgs e)
         {
+            about.DataContext = new AboutViewModel();
             about.ShowDialog();
         }
         void SetupUSB(object sender, ExecutedRoutedEventArgs e)

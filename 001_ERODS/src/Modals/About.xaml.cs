@@ -1,4 +1,3 @@
-using ERODS.ViewModels;
 using Telerik.Windows.Controls;
 
 namespace ERODS.Modals
@@ -11,7 +10,6 @@ namespace ERODS.Modals
         public About()
         {
             InitializeComponent();
-            DataContext = new AboutViewModel();
         }
     }
 }
