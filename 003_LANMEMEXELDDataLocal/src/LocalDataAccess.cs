@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
-using System.Configuration;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -19,35 +17,13 @@ namespace LANMEMEX.ELD.Data.Local
     {
         private static string schemaName = "[ELD].";
 
-        private static string ConnectionString
-        {
-            get { return ConfigurationManager.ConnectionStrings["ELD_ConnectionString"].ConnectionString; }
-        }
-
         /// <summary>
-        /// Runs a stored procedure and returns its first result set; parmName, parmType and
-        /// parmValue run in parallel, and a null value is sent as DBNull.
+        /// Runs a stored procedure of the ELD schema through ValidationDataAccess's helper and
+        /// returns its first result set.
         /// </summary>
         private static DataTable Execute_SP_DataTable(string SPName, string[] parmName, SqlDbType[] parmType, object[] parmValue)
         {
-            var dt = new DataTable();
-            using (var Con = new SqlConnection(ConnectionString))
-            {
-                Con.Open();
-                using (var Cmd = new SqlCommand(schemaName + SPName, Con))
-                {
-                    Cmd.CommandType = CommandType.StoredProcedure;
-                    for (var i = 0; i < parmName.Length; i++)
-                    {
-                        Cmd.Parameters.Add(parmName[i], parmType[i]).Value = parmValue[i] ?? DBNull.Value;
-                    }
-                    using (var Da = new SqlDataAdapter(Cmd))
-                    {
-                        Da.Fill(dt);
-                    }
-                }
-            }
-            return dt;
+            return ValidationDataAccess.Execute_SP_DataTable(schemaName + SPName, parmName, parmType, parmValue);
         }
 
         public static string GetConfigValue(string key)

@@ -44,7 +44,7 @@ namespace LANMEMEX.ELD.Data.Local
         /// make one parameter. All three must hold at least parmName.Length entries. A shorter type
         /// or value array throws IndexOutOfRangeException, and extra entries are ignored.
         /// </summary>
-        static DataTable Execute_SP_DataTable(
+        internal static DataTable Execute_SP_DataTable(
             string SPName,
             string[] parmName,
             SqlDbType[] parmType,
