@@ -2,9 +2,7 @@ using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.ServiceModel.Configuration;
-using System.Threading;
 
 namespace eRODS.Tests
 {
@@ -32,11 +30,7 @@ namespace eRODS.Tests
 
             var endpoint = ((ClientSection)ConfigurationManager.GetSection("system.serviceModel/client")).Endpoints[0].Address;
             portal = SqlServerFixture.Start("mono", $"\"{Path.Combine(bin, "Portal.exe")}\" {endpoint.Port} \"{Path.Combine(Folder, "users.csv")}\" \"{FilesFolder}\" \"{UpdateFolder}\"");
-            for (int i = 0; ; i++)
-            {
-                try { using (new TcpClient(endpoint.Host, endpoint.Port)) break; }
-                catch (SocketException) when (i < 300) { Thread.Sleep(100); }
-            }
+            SqlServerFixture.WaitForPort(endpoint.Host, endpoint.Port, 300);
         }
 
         public string Folder { get; }

@@ -51,6 +51,18 @@ namespace eRODS.Tests
         }
 
         /// <summary>
+        /// Waits until a server accepts connections on the port, trying every 100 ms.
+        /// </summary>
+        public static void WaitForPort(string host, int port, int tries)
+        {
+            for (int i = 0; ; i++)
+            {
+                try { using (new TcpClient(host, port)) break; }
+                catch (SocketException) when (i < tries) { Thread.Sleep(100); }
+            }
+        }
+
+        /// <summary>
         /// Builds an executable of the given assembly version, such as an eRODS.exe of a newer build.
         /// </summary>
         public static void BuildExe(string path, string version)
@@ -72,11 +84,7 @@ namespace eRODS.Tests
             {
                 this.process = process;
                 this.database = database;
-                for (int i = 0; ; i++)
-                {
-                    try { using (new TcpClient("127.0.0.1", port)) break; }
-                    catch (SocketException) when (i < 100) { Thread.Sleep(100); }
-                }
+                WaitForPort("127.0.0.1", port, 100);
             }
 
             public void Dispose()
