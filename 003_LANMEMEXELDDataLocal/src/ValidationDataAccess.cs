@@ -220,11 +220,11 @@ namespace LANMEMEX.ELD.Data.Local
             public const string activateLookupSetValue = "VALIDATION_DATA_ACCESS_ACTIVATE_LOOKUP_SET_VALUE";
             public const string getRegexpDefintiions = "VALIDATION_DATA_ACCESS_GET_REGEXP_DEFINTIIONS";
             public const string getRegexpDefinition = "VALIDATION_DATA_ACCESS_GET_GET_REGEXP_DEFINITION";
-            public const string upsertRegexpDefinition = "VALIDATION_DATA_ACCESS.UPSERT_REGEXP_DEFINITION";
+            public const string upsertRegexpDefinition = "VALIDATION_DATA_ACCESS_UPSERT_REGEXP_DEFINITION";
             public const string activateRegexpDefinition = "VALIDATION_DATA_ACCESS_ACTIVATE_REGEXP_DEFINITION";
             public const string getFileLines = "VALIDATION_DATA_ACCESS_GET_FILE_LINES";
             public const string getFileLine = "VALIDATION_DATA_ACCESS_GET_FILE_LINE";
-            public const string upsertFileLine = "VALIDATION_DATA_ACCESS.UPSERT_FILE_LINE";
+            public const string upsertFileLine = "VALIDATION_DATA_ACCESS_UPSERT_FILE_LINE";
             public const string activateFileLine = "VALIDATION_DATA_ACCESS_ACTIVATE_FILE_LINE";
             public const string getFileLineValues = "VALIDATION_DATA_ACCESS_GET_FILE_LINE_VALUES";
             public const string getFileLineValue = "VALIDATION_DATA_ACCESS_GET_FILE_LINE_VALUE";
@@ -232,12 +232,12 @@ namespace LANMEMEX.ELD.Data.Local
             public const string activateFileLineValue = "VALIDATION_DATA_ACCESS_ACTIVATE_FILE_LINE_VALUE";
             public const string getErrorMessages = "VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGES";
             public const string getErrorMessage = "VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGE";
-            public const string upsertErrorMessage = ".VALIDATION_DATA_ACCESS_UPSERT_ERROR_MESSAGE";
+            public const string upsertErrorMessage = "VALIDATION_DATA_ACCESS_UPSERT_ERROR_MESSAGE";
             public const string upsertErrorMessageConnected = "VALIDATION_DATA_ACCESS_UPSERT_ERROR_MESSAGE";
             public const string activateErrorMessage = "VALIDATION_DATA_ACCESS_ACTIVATE_ERROR_MESSAGE";
             public const string getErrorMessageDescriptions = "VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGE_DESCRIPTIONS";
             public const string getErrorMessageDescription = "VALIDATION_DATA_ACCESS_GET_ERROR_MESSAGE_DESCRIPTION";
-            public const string upsertErrorMessageDesc = "VALIDATION_DATA_ACCESS.UPSERT_ERROR_MESSAGE_DESC";
+            public const string upsertErrorMessageDesc = "VALIDATION_DATA_ACCESS_UPSERT_ERROR_MESSAGE_DESC";
             public const string activateErrorMessageDesc = "VALIDATION_DATA_ACCESS_ACTIVATE_ERROR_MESSAGE_DESC";
             public const string getDriverViolationParameterData = "VALIDATION_DATA_ACCESS_DRIVER_VIOLATION";
             public const string getDriverViolationMessage = "VALIDATION_DATA_ACCESS_VIOLATION_TYPE";
@@ -512,8 +512,7 @@ namespace LANMEMEX.ELD.Data.Local
         }
 
         /// <summary>
-        /// This and upsertErrorMessageConnected send identical parameters. Each resolves its own
-        /// SPName constant, so the procedure name they call can differ.
+        /// This and upsertErrorMessageConnected send identical parameters to the same procedure.
         /// </summary>
         public static void upsertErrorMessage(decimal? pErrorMessageId, decimal? pDescriptionId, string pDetail)
         {
