@@ -1,4 +1,6 @@
 using LANMEMEX.ELD.Models;
+using LANMEMEX.ELD.Models.Lookups;
+using System.Collections.Generic;
 using Xunit;
 
 namespace eRODS.Tests
@@ -22,6 +24,14 @@ namespace eRODS.Tests
             Assert.Equal(a, new Location("41.2349", "-89.1"));
             Assert.Equal(a.GetHashCode(), new Location("41.2349", "-89.1").GetHashCode());
             Assert.NotEqual(a, new Location("41.24", "-89.10"));
+        }
+
+        [Fact]
+        public void LookupValuesEqualByIdHashAlike()
+        {
+            GenericLookupValue byId = 3, byEnum = DutyStatus.Driving;
+            Assert.Equal(byId, byEnum);
+            Assert.Contains(byId, new HashSet<GenericLookupValue> { byEnum });
         }
     }
 }

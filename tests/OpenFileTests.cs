@@ -1,8 +1,10 @@
 using LANMEMEX.ELD.Data.Local;
 using LANMEMEX.ELD.Models;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace eRODS.Tests
@@ -54,6 +56,25 @@ namespace eRODS.Tests
             Assert.InRange(springfield.Distance, 0, 40);
             Assert.Contains(springfield.FeatureName, springfield.ToString());
             Assert.Equal("KS", erod.CurrentLocation.State.Key);
+        }
+
+        [Fact]
+        public void ValidFileReadsTheSameWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var erod = Open(DataFile("ELD_valid.csv"));
+
+                Assert.NotEqual(ValidationStatus.Error, erod.ValidationStatus);
+                Assert.Equal(5024.5, erod.CurrentTotalEngineHours);
+                Assert.Equal(39.80, erod.EventList.OfType<LocatableEvent>().First().Location.Latitude);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using LANMEMEX.ELD.Data.Local;
 using LANMEMEX.ELD.Models;
+using System;
 using System.Linq;
 using Xunit;
 using ELDFile = LANMEMEX.ELD.Models.CSV.File;
@@ -68,6 +69,63 @@ namespace eRODS.Tests
             var error = Assert.Single(erod.FileValidationMessages, x => x.MessageId == (int)ErrorMessage.FileDataCheck);
             Assert.Equal(44, error.Line);
             Assert.Equal("File data check value 16B2 is not correct; it should be 16B1", error.Message);
+        }
+
+        [Fact]
+        public void FixingAFileKeepsTrailingCommasAfterTheNewCheck()
+        {
+            Assert.Contains("\rBOL778,0,8D,\r", ELDFile.FixELDOutputFile(Valid.Replace("BOL778,0,8D", "BOL778,0,00,")));
+        }
+
+        [Fact]
+        public void FileWithoutEventsLaysOutADayWithoutDutyStatusPeriods()
+        {
+            var erod = Open(ELDFile.FixELDOutputFile(Valid.Substring(0, Valid.IndexOf("ELD Event List:")) + "ELD Event List:\rELD Event Annotations or Comments:\r" +
+                "Driver's Certification/Recertification Actions:\rMalfunctions and Data Diagnostic Events:\rELD Login/Logout Report:\r" +
+                "CMV Engine Power-Up and Shut Down Activity:\rUnidentified Driver Profile Records:\rEnd of File:\r\r"));
+
+            Assert.NotEqual(ValidationStatus.Error, erod.ValidationStatus);
+            Assert.Empty(erod.GetDailyHeader(Assert.Single(erod.Days)).DutyStatusPeriods);
+        }
+
+        [Fact]
+        public void UnidentifiedDrivingDaysLaterIsCountedOnItsOwnDay()
+        {
+            // Sequence ids pass 7FFF; 18:30 to 19:00 on the 7th at UTC-6 is past midnight UTC.
+            var erod = Open(Changed("Unidentified Driver Profile Records:\r", "Unidentified Driver Profile Records:\r" +
+                "7FFF,1,1,1,3,030726,183000,720,13.0,39.05,-95.68,0,1,0,00,00\r8000,1,1,1,1,030726,190000,750,13.5,39.10,-95.60,0,1,0,00,00\r"));
+
+            Assert.Equal(new DateTime(2026, 3, 7), erod.Days.Last());
+            Assert.Equal(2, erod.EventList.OfType<RODsEvent>().Count(x => x.UnidetifiedDriverProfileRecord));
+            Assert.Equal(TimeSpan.FromMinutes(30), erod.CalculateTimeInStatus(erod.Days.Length - 1, true)[DutyStatus.Driving]);
+            // The driver's totals of a day run from day start to day start, as its daily header's do.
+            Assert.Equal(erod.GetDailyHeader(0).DriverDutyTime, erod.CalculateTimeInStatus(0));
+        }
+
+        [Fact]
+        public void ViolationsDoNotDependOnTheOrderOfTheEventList()
+        {
+            // On duty from 02:30, the driver drives past the 14-hour window at 16:30 on the 2nd.
+            var erod = Open(Changed("1,1,2,1,4,030226,060000", "1,1,2,1,4,030226,023000"));
+
+            erod.EventList = erod.EventList.Reverse().ToList();
+            erod.LoadViolations(new LocalHOSRulesRepository());
+
+            Assert.Contains(erod.PotentialHOSViolations[HOSRuleSet.Property], v => v.LANMEMEXCode == "395.3(a)(2)" && v.DateTime.Date == new DateTime(2026, 3, 2));
+        }
+
+        [Fact]
+        public void SixtyHourViolationIsPlacedWhereDrivingCrossesTheLimit()
+        {
+            // Three more days of 13 hours on duty under the 7-day basis: 62.5 hours by the 6th.
+            var days = string.Concat(Enumerable.Range(4, 3).Select(d => $"{d}1,1,2,1,4,030{d}26,040000,0,0.0,39.05,-95.68,0,1,1,0,0,00,00\r" +
+                $"{d}2,1,2,1,3,030{d}26,043000,0,0.0,39.05,-95.68,0,1,1,0,0,00,00\r{d}3,1,2,1,1,030{d}26,170000,0,0.0,39.05,-95.68,0,1,1,0,0,00,00\r"));
+            var erod = Open(ELDFile.FixELDOutputFile(Valid.Replace("Prairie Freight,8,", "Prairie Freight,7,").Replace("ELD Event Annotations", days + "ELD Event Annotations")));
+
+            var week = Assert.Single(erod.PotentialHOSViolations[HOSRuleSet.Property], v => v.LANMEMEXCode == "395.3(b)(1)");
+            // 10.5 of the 6th's 13 hours are allowed: the limit is crossed at 14:30, not at 04:30.
+            Assert.Equal(new DateTime(2026, 3, 6), week.DateTime.Date);
+            Assert.InRange(week.DateTime.TimeOfDay, new TimeSpan(14, 29, 0), new TimeSpan(14, 31, 0));
         }
 
         [Fact]

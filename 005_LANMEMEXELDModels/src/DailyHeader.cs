@@ -178,7 +178,8 @@ namespace LANMEMEX.ELD.Models
                     }
                     else 
                     {
-                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).Max().AddSeconds(1), (DutyStatus)(StartingDutyStatus ?? DutyStatus.OffDuty)));
+                        // A day with no events at all ends one second after its start.
+                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).DefaultIfEmpty(DayStart).Max().AddSeconds(1), (DutyStatus)(StartingDutyStatus ?? DutyStatus.OffDuty)));
                     }
                 }
 

@@ -44,7 +44,7 @@ namespace LANMEMEX.ELD.Models
         /// <param name="dateTime">Date and Time to evaluate</param>
         /// <param name="day">Day to evaluate</param>
         /// <returns>True if the date and time are within the day</returns>
-        private bool DateTimeInDay(DateTimeOffset dateTime, DateTime day) => dateTime >= day.Date + DayStartTime && dateTime < (day.Date + DayStartTime).AddDays(1d);
+        private bool DateTimeInDay(DateTimeOffset dateTime, DateTime day) => dateTime >= StartTimeForDay(day) && dateTime < StartTimeForDay(day).AddDays(1d);
 
         /// <summary>
         /// Gets the date of the record from a DateTime in this ELD
@@ -439,23 +439,24 @@ namespace LANMEMEX.ELD.Models
                { DutyStatus.OnDutyNotDriving, new TimeSpan(0) }
             };
 
-            // The includeInactive argument receives forUnidentifiedDrivingProfile, so inactive
-            // events are included whenever the unidentified profile is requested.
-            var events = GetEventsForDay(day, new EventType[] { EventType.DutyStatusChange }, forUnidentifiedDrivingProfile).Where(x => !forUnidentifiedDrivingProfile || x.IsUnidentifiedDrivingEvent);
+            // Only active events count; unidentified events are included, and then required,
+            // whenever the unidentified profile is requested.
+            var events = GetEventsForDay(day, new EventType[] { EventType.DutyStatusChange }, false, forUnidentifiedDrivingProfile).Where(x => !forUnidentifiedDrivingProfile || x.IsUnidentifiedDrivingEvent);
+            var dayStart = StartTimeForDay(day);
 
-            // The carried-in status is the last active status change before midnight of day, not
-            // before the DayStartTime boundary used by GetEventsForDay.
+            // The carried-in status is the last active status change before the day start used
+            // by GetEventsForDay.
             Event existingStatus = EventList
-                .Where(x => x.IsActive && (x.IsUnidentifiedDrivingEvent == false || (forUnidentifiedDrivingProfile && x.IsUnidentifiedDrivingEvent)) && x.EventType == EventType.DutyStatusChange && x.DateTime < day)
+                .Where(x => x.IsActive && (x.IsUnidentifiedDrivingEvent == false || (forUnidentifiedDrivingProfile && x.IsUnidentifiedDrivingEvent)) && x.EventType == EventType.DutyStatusChange && x.DateTime < dayStart)
                 .OrderByDescending(x => x.DateTime)
                 .FirstOrDefault();
             DateTimeOffset lastDateTime;
             DutyStatus lastStatus;
-            // With a prior status the count starts at day itself; otherwise it starts at the first
-            // event of the day and the time before it is not counted.
+            // With a prior status the count starts at the day start; otherwise it starts at the
+            // first event of the day and the time before it is not counted.
             if (existingStatus != null)
             {
-                lastDateTime = day;
+                lastDateTime = dayStart;
                 lastStatus = (DutyStatus)existingStatus.Code;
             }
             else
@@ -478,9 +479,9 @@ namespace LANMEMEX.ELD.Models
                 lastDateTime = status.DateTime;
                 lastStatus = (DutyStatus)status.Code;
             }
-            // The final status runs to day plus one day, so the totals cover one full 24-hour
+            // The final status runs to the next day start, so the totals cover one full 24-hour
             // span.
-            totals[lastStatus] += day.AddDays(1) - lastDateTime;
+            totals[lastStatus] += dayStart.AddDays(1) - lastDateTime;
             return totals;
         }
 
@@ -705,14 +706,14 @@ namespace LANMEMEX.ELD.Models
 
                 var currentDutyTime = new TimeSpan(0);
                 
-                var driverEvents = EventList.Where(x => x.EventType == EventType.DutyStatusChange && x.IsActive && x.IsUnidentifiedDrivingEvent == false);
+                var driverEvents = EventList.Where(x => x.EventType == EventType.DutyStatusChange && x.IsActive && x.IsUnidentifiedDrivingEvent == false).OrderBy(x => x.DateTime).ThenBy(x => x.SequenceIdNumberInt);
                 
                 var previousEvent = driverEvents.FirstOrDefault();
                 // With no driver events this assigns empty lists, but the loop below still runs
                 // and the final assignment replaces it.
                 if (previousEvent == null) { PotentialHOSViolations = new Dictionary<HOSRuleSet, List<HOSViolation>>() { { HOSRuleSet.Passenger, new List<HOSViolation>() }, { HOSRuleSet.Property, new List<HOSViolation>() } }; }
-                // Ordering by time then sequence id matters because previousEvent starts as the
-                // unordered first event.
+                // previousEvent starts as the earliest event, so the loop takes the rest in the
+                // same time and sequence id order.
                 foreach (var currentEvent in driverEvents.OrderBy(x => x.DateTime).ThenBy(x => x.SequenceIdNumberInt).Skip(1))
                 {
                     // The interval since the previous event is charged to the previous event's
@@ -911,9 +912,9 @@ namespace LANMEMEX.ELD.Models
                                     oE = true;
                                     if (dTR.Item3 == DutyStatus.Driving)
                                     {
-                                        // Placed at the crossing point inside this period, but
-                                        // never before the period start.
-                                        vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, new[] { dTR.Item1.AddSeconds(tA - tC), dTR.Item1 }.Max()));
+                                        // Placed at the crossing point inside this period, tC - tA
+                                        // before its end, but never before the period start.
+                                        vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, new[] { dTR.Item2.AddSeconds(tA - tC), dTR.Item1 }.Max()));
                                     }
                                 }
                             }

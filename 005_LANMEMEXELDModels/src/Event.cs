@@ -35,7 +35,7 @@ namespace LANMEMEX.ELD.Models
                 // (100<<32)|(10<<16)|(1<<8)|2 = 0x64000A0102.
                 return
                     Convert.ToInt64((DateTime - new DateTimeOffset(2000, 1, 1, 0, 0, 0, DateTime.Offset)).TotalSeconds) << 32 |
-                    Convert.ToInt64(SequenceIdNumberInt << 16) |
+                    Convert.ToInt64(SequenceIdNumberInt) << 16 |
                     Convert.ToInt64(RecordStatus.ID << 8) |
                     Convert.ToInt64(RecordOrigin.ID);
             }
@@ -53,7 +53,7 @@ namespace LANMEMEX.ELD.Models
                 return
                     String.Format("{0:X}",
                         Convert.ToInt64((DateTime - new DateTimeOffset(2000, 1, 1, 0, 0, 0, DateTime.Offset)).TotalSeconds) << 32 |
-                        Convert.ToInt64(SequenceIdNumberInt << 16) |
+                        Convert.ToInt64(SequenceIdNumberInt) << 16 |
                         Convert.ToInt64(RecordStatus.ID << 8) |
                         Convert.ToInt64(RecordOrigin.ID)
                     );

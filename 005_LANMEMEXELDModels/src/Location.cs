@@ -68,8 +68,8 @@ namespace LANMEMEX.ELD.Models
             {
                 ManualEntry = false;
                 NotAvailable = false;
-                Longitude = Convert.ToDouble(longitude);
-                Latitude = Convert.ToDouble(latitude);
+                Longitude = Convert.ToDouble(longitude, System.Globalization.CultureInfo.InvariantCulture);
+                Latitude = Convert.ToDouble(latitude, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         [DataMember]

@@ -80,7 +80,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// <summary>
         /// See engine hours supported validation rule for required
         /// </summary>
-        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[8])) ? (Double?)null : Convert.ToDouble(Values[8]); }
+        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[8])) ? (Double?)null : Convert.ToDouble(Values[8], CultureInfo.InvariantCulture); }
         public String Latitude { get => Values[9]; }
         public String Longitude { get => Values[10]; }
         /// <summary>

@@ -52,7 +52,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// <summary>
         /// See engine hours supported validation rule for required
         /// </summary>
-        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[6])) ? (Double?)null : Convert.ToDouble(Values[6]); }
+        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[6])) ? (Double?)null : Convert.ToDouble(Values[6], CultureInfo.InvariantCulture); }
 
         public override String LineDataCheck { get => Values[7]; }
 

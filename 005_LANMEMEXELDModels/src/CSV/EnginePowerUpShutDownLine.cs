@@ -45,7 +45,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// <summary>
         /// See engine hours supported validation rule for required
         /// </summary>
-        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[5])) ? (Double?)null : Convert.ToDouble(Values[5]); }
+        public Double? EngineHours { get => (String.IsNullOrWhiteSpace(Values[5])) ? (Double?)null : Convert.ToDouble(Values[5], CultureInfo.InvariantCulture); }
         public String Latitude { get => Values[6]; }
         public String Longitude { get => Values[7]; }
         public String PowerUnitNumber { get => Values[8]; }

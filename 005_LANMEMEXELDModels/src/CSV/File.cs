@@ -73,7 +73,7 @@ namespace LANMEMEX.ELD.Models.CSV
         private static string FindDelimInUse(string body)
         {
             var d = VALID_DELIMS_PRESENT.Matches(body).Cast<Match>().Select(x => x.Value).GroupBy(x => x).OrderByDescending(x => x.Count()).Select(x => x.Key).FirstOrDefault();
-            if (string.IsNullOrWhiteSpace(d))
+            if (string.IsNullOrEmpty(d))
             {
                 d = LINE_BREAK_DELIM.Matches(body).Cast<Match>().Select(x => x.Value).GroupBy(x => x).OrderByDescending(x => x.Count()).Select(x => x.Key).FirstOrDefault();
             }
@@ -103,6 +103,7 @@ namespace LANMEMEX.ELD.Models.CSV
 
             Body = contents;
             Filename = fileName;
+            Version = version;
             ValidationStatus = ValidationStatus.NotValidated;
 
         }
@@ -869,9 +870,9 @@ namespace LANMEMEX.ELD.Models.CSV
                     var r = Helper.RotateLeft(a, 3);
                     var x = (byte)(r ^ LINE_DATA_CHECK_XOR_VALUE);
                     checksums.Add(x);
-                    // Only the last two characters are replaced. Trailing commas are kept here,
+                    // Only the old check value is replaced. Trailing commas are kept after it,
                     // even though they were excluded from the checksum text.
-                    outputLines.Add(line.Substring(0, line.Length - 2) + Helper.ToHex(x));
+                    outputLines.Add(t + Helper.ToHex(x) + line.Substring(t.Length + 2));
                 }
                 else
                 {

@@ -163,8 +163,8 @@ namespace LANMEMEX.ELD.Models.CSV
 					byte checkByte = (byte)(leftShiftValue ^ LINE_DATA_CHECK_XOR_VALUE);
 					var linedatacheck = LineDataCheck;
 					var calculatedlinedatavalue = CalculateLineDataCheck();
-					// The error is positioned on the last field, which holds the check value.
-					errors.Add(_repo.GetError(ErrorMessage.LineDataCheck, LineNumber, ValueStartPosition(Values.Length - 1), ValueEndPosition(Values.Length - 1), new object[] { linedatacheck, calculatedlinedatavalue, stringToCheck, checkSum, checkSumByte, leftShiftValue, checkByte } ));
+					// The error is positioned on the field that holds the check value.
+					errors.Add(_repo.GetError(ErrorMessage.LineDataCheck, LineNumber, ValueStartPosition(Array.LastIndexOf(Values, LineDataCheck)), ValueEndPosition(Array.LastIndexOf(Values, LineDataCheck)), new object[] { linedatacheck, calculatedlinedatavalue, stringToCheck, checkSum, checkSumByte, leftShiftValue, checkByte } ));
 				}
 			}
 		}
@@ -193,11 +193,11 @@ namespace LANMEMEX.ELD.Models.CSV
 			}
 
 			/// <summary>
-			/// Parses with the current culture. Min and Max bound the numeric value.
+			/// Parses with the invariant culture, as the file is written. Min and Max bound the numeric value.
 			/// </summary>
 			private void checkDecimal(ValueDefinition valDef, string val, List<ValidationError> errors, int startPosition, int endPosition, object[] errorParams)
 			{
-				if (!decimal.TryParse(val, out decimal result))
+				if (!decimal.TryParse(val, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result))
 				{
 					errors.Add(_repo.GetError(valDef.DataTypeErrorMessageId, LineNumber, startPosition, endPosition, errorParams));
 				}
@@ -286,7 +286,7 @@ namespace LANMEMEX.ELD.Models.CSV
 				if (val == "X" || val == "M" || val == "E")
 				{
 				}
-				else if (!decimal.TryParse(val, out decimal result))
+				else if (!decimal.TryParse(val, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result))
 				{
 					errors.Add(_repo.GetError(valDef.DataTypeErrorMessageId, LineNumber, startPosition, endPosition, errorParams));
 				}

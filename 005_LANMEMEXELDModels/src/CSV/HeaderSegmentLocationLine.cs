@@ -35,7 +35,7 @@ namespace LANMEMEX.ELD.Models.CSV
 		/// </summary>
 		public int? CurrentTotalVehicleMiles { get { return !string.IsNullOrWhiteSpace(this.Values[4]) ? Convert.ToInt32(this.Values[4]) : (int?)null; } }
 
-		public double? CurrentTotalEngineHours { get { return !string.IsNullOrWhiteSpace(this.Values[5]) ? Convert.ToDouble(this.Values[5]) : (double?)null; } }
+		public double? CurrentTotalEngineHours { get { return !string.IsNullOrWhiteSpace(this.Values[5]) ? Convert.ToDouble(this.Values[5], System.Globalization.CultureInfo.InvariantCulture) : (double?)null; } }
 
 		public override string LineDataCheck { get { return this.Values[6]; } }
 

@@ -54,7 +54,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// A blank value gives null; non-numeric text throws instead.
         /// </summary>
         public int? VehicleMiles { get { return string.IsNullOrWhiteSpace(Values[5]) ? (int?)null : Convert.ToInt32(Values[5]); } }
-        public double? EngineHours { get { return string.IsNullOrWhiteSpace(Values[6]) ? (double?)null : Convert.ToDouble(Values[6]); } }
+        public double? EngineHours { get { return string.IsNullOrWhiteSpace(Values[6]) ? (double?)null : Convert.ToDouble(Values[6], CultureInfo.InvariantCulture); } }
         /// <summary>
         /// Unlike the mileage fields, a blank order number throws rather than giving null.
         /// </summary>

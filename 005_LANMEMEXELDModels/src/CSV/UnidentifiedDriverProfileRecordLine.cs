@@ -80,7 +80,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// </summary>
         public DateTime DateTime { get { return DateTime.ParseExact(string.Format("{0}{1}", Values[5], Values[6]), "MMddyyHHmmss", CultureInfo.InvariantCulture); } }
         public int? VehicleMiles { get { return string.IsNullOrWhiteSpace(Values[7]) ? (int?)null : Convert.ToInt32(Values[7]); } }
-        public double? EngineHours { get { return string.IsNullOrWhiteSpace(Values[8]) ? (double?)null : Convert.ToDouble(Values[8]); } }
+        public double? EngineHours { get { return string.IsNullOrWhiteSpace(Values[8]) ? (double?)null : Convert.ToDouble(Values[8], CultureInfo.InvariantCulture); } }
         public string Latitude { get { return Values[9]; } }
         public string Longitude { get { return Values[10]; } }
         /// <summary>
@@ -123,7 +123,7 @@ namespace LANMEMEX.ELD.Models.CSV
                         DistanceSinceLastValidCoordinates = DistanceSinceLastValidCoordinates,
                         CMV = cmvs.Where(x => x.OrderNumber == CMVOrderNumber).SingleOrDefault(),
                         RecordStatus = RecordStatus,
-                        UnidetifiedDriverProfileRecord = false,
+                        UnidetifiedDriverProfileRecord = true,
                         MalfunctionIndicatorStatus = MalfunctionIndicatorStatus,
                         DataCheckValue = DataCheckValue,
                         Annotations = eventAnnotations.Where(x => x.SequenceIdNumber == SequenceIdNumber && x.DateTime == DateTime).Select(x => x.ToEventAnnotation()).ToList(),

@@ -37,7 +37,7 @@ namespace LANMEMEX.ELD.Models.Lookups
 
         public override int GetHashCode()
         {
-            return (ID == null ? 0 : ID.GetHashCode()) + (Key == null ? 0 : Key.GetHashCode());
+            return ID != null ? ID.GetHashCode() : (Key == null ? 0 : Key.GetHashCode());
         }
 
         public override string ToString()
