@@ -155,5 +155,19 @@ namespace eRODS.Tests
             Assert.Equal(eldId, pending.Field<Guid>("eld_id"));
             Assert.Equal(new byte[] { 1, 2, 3 }, pending.Field<byte[]>("contents_enc"));
         }
+
+        [Fact]
+        public void NewDatabaseVersionStillStartsERODSWhenTheOldDatabaseCannotBeAttached()
+        {
+            SqlServerFixture.BuildExe(Path.Combine(Install, "eRODS", "eRODS.exe"), "1.0.0.0");
+            Launch();
+            File.WriteAllText(Path.Combine(UserDB, "ELD.mdf"), "a damaged database");
+            File.WriteAllText(Path.Combine(Install, "eRODS", "DB", "DB_Version.txt"), "20991231235959");
+
+            Assert.Equal(0, Launch());
+
+            Assert.Equal("20991231235959", File.ReadAllText(Path.Combine(UserDB, "DB_Version.txt")));
+            Assert.Single(Directory.GetDirectories(UserDB, "DB_BACKUP_*"));
+        }
     }
 }

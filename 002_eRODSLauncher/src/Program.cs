@@ -137,6 +137,8 @@ namespace eRODSLauncher
                             IniStatus.Failed_Create_BackupFolder);
                         //Copy mdf file to backup folder
                         _LocalDBFileStatusCode = CopyFile(_TargetFileLocation, Path.Combine(_TargetFileLocation, BackupFolderName), _LocalDBFileName, IniStatus.Failed_MDF_Backup);
+                        // Without a backup the user's database is kept as it is.
+                        if (_LocalDBFileStatusCode != 0) return;
                         //Delete existed mdf file
                         _LocalDBFileStatusCode = DeleteFile(_TargetFileLocation, _LocalDBFileName, IniStatus.Failed_MDF_Delete);
                     }
@@ -184,6 +186,8 @@ namespace eRODSLauncher
                             //Copy mdf file to backup folder
                             _LocalDBFileStatusCode = CopyFile(_TargetFileLocation, Path.Combine(_TargetFileLocation, 
                                 BackupFolderName), _LocalDBFileName, IniStatus.Failed_MDF_Backup);
+                            // Without a backup the user's database is kept as it is.
+                            if (_LocalDBFileStatusCode != 0) return;
                             //Copy log file to backup folder
                             _LocalDBFileStatusCode = CopyFile(_TargetFileLocation, Path.Combine(_TargetFileLocation, 
                                 BackupFolderName), _LocalDBLogName, IniStatus.Failed_LOG_Backup);
@@ -206,8 +210,9 @@ namespace eRODSLauncher
                             _LocalDBFileStatusCode = CopyFile(_SourceFileLocation, _TargetFileLocation, _LocalDBVersionName,
                                 IniStatus.Failed_Version_Copy);
                             // This runs after the fresh files are in place, so rows are read from
-                            // the backup copy and written into the new copy.
-                            ReSetDatabaseFiles(_TargetFileLocation, Path.Combine(_TargetFileLocation, BackupFolderName));
+                            // the backup copy and written into the new copy. A failure is logged,
+                            // and the rows stay in the backup.
+                            _LocalDBFileStatusCode = Utility.RunAndCatch(() => ReSetDatabaseFiles(_TargetFileLocation, Path.Combine(_TargetFileLocation, BackupFolderName)), EnumDescription(IniStatus.Failed_Copy_DB_Tables)) ? 0 : (int)IniStatus.Failed_Copy_DB_Tables;
                         }
                     }
                     else
@@ -218,6 +223,8 @@ namespace eRODSLauncher
                         //Copy mdf file to backup floder
                         _LocalDBFileStatusCode = CopyFile(_TargetFileLocation, Path.Combine(_TargetFileLocation, 
                             BackupFolderName), _LocalDBFileName, IniStatus.Failed_MDF_Backup);
+                        // Without a backup the user's database is kept as it is.
+                        if (_LocalDBFileStatusCode != 0) return;
                         //Copy log file to backup floder
                         _LocalDBFileStatusCode = CopyFile(_TargetFileLocation, Path.Combine(_TargetFileLocation, 
                             BackupFolderName), _LocalDBLogName, IniStatus.Failed_LOG_Backup);
@@ -242,7 +249,7 @@ namespace eRODSLauncher
                             IniStatus.Failed_Version_Copy);
                         // This is the same carry-over as the version-mismatch path. The backup
                         // folder already holds the previous MDF.
-                        ReSetDatabaseFiles(_TargetFileLocation, Path.Combine(_TargetFileLocation, BackupFolderName));
+                        _LocalDBFileStatusCode = Utility.RunAndCatch(() => ReSetDatabaseFiles(_TargetFileLocation, Path.Combine(_TargetFileLocation, BackupFolderName)), EnumDescription(IniStatus.Failed_Copy_DB_Tables)) ? 0 : (int)IniStatus.Failed_Copy_DB_Tables;
                     }
                 }
             }
@@ -390,7 +397,7 @@ namespace eRODSLauncher
                 StreamReader sr1 = new StreamReader(Path.Combine(_TargetFileLocation, _FileName));
                 string _New_Version = sr1.ReadLine();
                 sr1.Close();
-                if ((_Old_Version.Length != _Version_Length) && (_New_Version.Length != _Version_Length))
+                if ((_Old_Version.Length != _Version_Length) || (_New_Version.Length != _Version_Length))
                 {
                     _Return = false;
                 }
@@ -428,7 +435,6 @@ namespace eRODSLauncher
                 using (EventLog ELD_EventLog = new EventLog("ErodsEventLog", ".", "ERODS"))
                 {
                     ELD_EventLog.WriteEntry(MSGInfo, EventLogEntryType.Information);
-                    ELD_EventLog.WriteEntry(MSGInfo + "test", EventLogEntryType.Error);
                 }
             }
             catch
