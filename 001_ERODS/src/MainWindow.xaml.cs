@@ -255,9 +255,10 @@ namespace ERODS
             string rawStyle = File.ReadAllText("style.css");
             StringBuilder html = new StringBuilder();
             html.Append("<html><head><style>").Append(rawStyle).Append("</style></head><body>");
-            html.Append(string.Format(rawHeader, VM.EROD.CarrierName, VM.EROD.DOTNumber, VM.EROD.Driver.FullName,
-                VM.EROD.OutputFileComment, VM.EROD.DayStartTime.ToShortTimeOfDay(), VM.EROD.Driver.LicenseState + VM.EROD.Driver.LicenseNumber, VM.EROD.ELDProvider,
-                VM.EROD.TimeZoneDescription, VM.EROD.ExemptDriverConfiguration, VM.EROD.ELDVendorId, VM.EROD.CurrentDateTime, VM.EROD.CurrentLocation));
+            // Text read from the file is HTML-encoded, so it shows as written and adds no markup.
+            html.Append(string.Format(rawHeader, WebUtility.HtmlEncode(VM.EROD.CarrierName), VM.EROD.DOTNumber, WebUtility.HtmlEncode(VM.EROD.Driver.FullName),
+                WebUtility.HtmlEncode(VM.EROD.OutputFileComment), VM.EROD.DayStartTime.ToShortTimeOfDay(), WebUtility.HtmlEncode(VM.EROD.Driver.LicenseState + VM.EROD.Driver.LicenseNumber), WebUtility.HtmlEncode(VM.EROD.ELDProvider),
+                VM.EROD.TimeZoneDescription, VM.EROD.ExemptDriverConfiguration, WebUtility.HtmlEncode(VM.EROD.ELDVendorId), VM.EROD.CurrentDateTime, WebUtility.HtmlEncode(VM.EROD.CurrentLocation?.ToString())));
 
             const int gridHeight = 320;
             const int gridWidth = 1400;
@@ -300,9 +301,9 @@ namespace ERODS
                 vm.SelectedDay.UnidentifiedDrivingTime,
                 vm.SelectedDay.RecordsCertified.ToYesNo(),
                 vm.SelectedDay.MalfunctionIndicators.Count() == 0 ? "None" : string.Join(",", vm.SelectedDay.MalfunctionIndicators.Select(x => x.ShortDescription)), vm.SelectedDay.DataDiagnosticIndicators.Count() == 0 ? "None" : string.Join(",", vm.SelectedDay.DataDiagnosticIndicators.Select(x => x.ShortDescription)),
-                vm.SelectedDay.FirstCMV.CMV.PowerUnitNumber,
-                vm.SelectedDay.FirstCMV.CMV.VIN,
-                vm.SelectedDay.FirstCMV.ShippingDocument,
+                WebUtility.HtmlEncode(vm.SelectedDay.FirstCMV.CMV.PowerUnitNumber),
+                WebUtility.HtmlEncode(vm.SelectedDay.FirstCMV.CMV.VIN?.ToString()),
+                WebUtility.HtmlEncode(vm.SelectedDay.FirstCMV.ShippingDocument),
                 vm.SelectedDay.FirstCMV.EngineHourRange,
                 vm.SelectedDay.FirstCMV.OdometerRange,
                 vm.SelectedDay.FirstCMV.MilesDriven
@@ -312,7 +313,7 @@ namespace ERODS
                     html.Append($@"<tr>
                                     <td class='event-td' rowspan='{(evnt.HasNonEmptyAnnotations ? "2" : "1")}'>{evnt.DateTime.Date.ToString("MM/dd/yyyy")}</td>
                                     <td class='event-td'>{evnt.DateTime.TimeOfDay.ToString("hh\\:mm\\:ss")}</td>
-                                    <td class='event-td'>{evnt.GetLocationDescription()}</td>
+                                    <td class='event-td'>{WebUtility.HtmlEncode(evnt.GetLocationDescription())}</td>
                                     <td class='event-td'>{(evnt is LocatableEvent loc ? loc.Location.Coordinates : "")}</td>
                                     <td class='event-td'>{string.Format("{0:#,###}", evnt.TotalVehicleMiles)}</td>                                   
                                     <td class='event-td'>{string.Format("{0:#,###}", evnt.TotalEngineHours)}</td>
@@ -324,7 +325,7 @@ namespace ERODS
                         html.Append("<tr><td class='event-td' colspan='6'>");
                         foreach (EventAnnotation r in evnt.Annotations.Where(x => !string.IsNullOrWhiteSpace(x.CommentOrAnnotation)))
                         {
-                            html.Append("<p>").Append(r.CommentOrAnnotation).Append("</p>");
+                            html.Append("<p>").Append(WebUtility.HtmlEncode(r.CommentOrAnnotation)).Append("</p>");
                         }
                         html.Append("</td></tr>");
                     }
@@ -363,7 +364,7 @@ namespace ERODS
 
             var sf = new CommonSaveFileDialog();
             sf.RestoreDirectory = true;
-            sf.DefaultFileName = LanguageExtension.MakeCleanFilename(VM.EROD.Driver.FullName.Replace(' ', '_') + "_" + VM.EROD.CurrentDateTime.ToString("yyyyMMddhhmmss") + ".pdf");
+            sf.DefaultFileName = LanguageExtension.MakeCleanFilename(VM.EROD.Driver.FullName.Replace(' ', '_') + "_" + VM.EROD.CurrentDateTime.ToString("yyyyMMddHHmmss") + ".pdf");
             sf.Filters.Clear();
             sf.Filters.Add(new CommonFileDialogFilter("PDF (*.pdf)", "pdf"));  
 

@@ -146,6 +146,9 @@ namespace ERODS.Modals
                 }
                 catch (Exception ex)
                 {
+                    // A client that was not handed on is dropped with its channel; the next try
+                    // makes a new one.
+                    if (VM.Parent.WSClient != service_client) service_client.Abort();
                     this.Dispatcher.Invoke(() =>
                     {
                         this.loadingIndicator.IsBusy = false;
