@@ -712,9 +712,9 @@ namespace LANMEMEX.ELD.Models
                 // With no driver events this assigns empty lists, but the loop below still runs
                 // and the final assignment replaces it.
                 if (previousEvent == null) { PotentialHOSViolations = new Dictionary<HOSRuleSet, List<HOSViolation>>() { { HOSRuleSet.Passenger, new List<HOSViolation>() }, { HOSRuleSet.Property, new List<HOSViolation>() } }; }
-                // previousEvent starts as the earliest event, so the loop takes the rest in the
+                // previousEvent starts as the earliest event, and the loop takes the rest in the
                 // same time and sequence id order.
-                foreach (var currentEvent in driverEvents.OrderBy(x => x.DateTime).ThenBy(x => x.SequenceIdNumberInt).Skip(1))
+                foreach (var currentEvent in driverEvents.Skip(1))
                 {
                     // The interval since the previous event is charged to the previous event's
                     // status.
