@@ -601,9 +601,9 @@ namespace LANMEMEX.ELD.Models
             //Diagnostic and Malfunction Events Times
             foreach (var ev in EventList.Where(x => x.EventType == EventType.MalfunctionDiagnostic).Cast<MalfunctionAndDataDiagnosticEvent>())
             {
-                // Error 51 is used for malfunction logged or cleared and 52 for data diagnostic;
+                // Malfunction is used for a malfunction logged or cleared and DataDiagnostic otherwise;
                 // the text says logged or cleared accordingly.
-                var error = val.GetError((ErrorMessage)(ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionCleared ? 51 : 52), 0, 0, 0, ev.Code.Description, ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDDataDiagnosticEventLogged ? "logged" : "cleared", ev.Code.Description, ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDDataDiagnosticEventLogged ? "Logged" : "Cleared", ev.MalfunctionOrDiagnosticCode.ShortDescription);
+                var error = val.GetError(ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionCleared ? ErrorMessage.Malfunction : ErrorMessage.DataDiagnostic, 0, 0, 0, ev.Code.Description, ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDDataDiagnosticEventLogged ? "logged" : "cleared", ev.Code.Description, ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDDataDiagnosticEventLogged ? "Logged" : "Cleared", ev.MalfunctionOrDiagnosticCode.ShortDescription);
                 ev.ValidationMessages.Add(error);
                 if (ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDMalfunctionLogged || ev.Code.ID == (int)ELDMalfunctionAndDataDiagnosticStatus.ELDDataDiagnosticEventLogged)
                 {

@@ -28,7 +28,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// <summary>
         /// Event type 4 is the one looked up for certification lines.
         /// </summary>
-        public Lookups.EventCode EventCode => _repo.GetEventCode(4, Values[1]);
+        public Lookups.EventCode EventCode => _repo.GetEventCode((int)EventType.DriverCertification, Values[1]);
         /// <summary>
         /// Date and time fields are joined before parsing, e.g. "031519" + "134500" gives 15 March
         /// 2019, 13:45:00; any other length throws.

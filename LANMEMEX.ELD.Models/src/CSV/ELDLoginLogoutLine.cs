@@ -30,7 +30,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// Event type 5 is passed as a constant, so column 1 is looked up only among codes of that
         /// type.
         /// </summary>
-        public EventCode Code { get => _repo.GetEventCode(5, Values[1]); } 
+        public EventCode Code { get => _repo.GetEventCode((int)EventType.LoginLogout, Values[1]); } 
         public String ELDUsername { get => Values[2]; }
         public DateTime DateTime
         {

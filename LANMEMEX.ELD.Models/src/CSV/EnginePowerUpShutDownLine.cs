@@ -26,7 +26,7 @@ namespace LANMEMEX.ELD.Models.CSV
         }
 
         public string SequenceIdNumber { get { return Values[0]; } }
-        public EventCode Code { get => _repo.GetEventCode(6, Values[1]); } //Always a SingleValue because Event -> "Power Up/ Shut Down" 
+        public EventCode Code { get => _repo.GetEventCode((int)EventType.EnginePower, Values[1]); } //Always a SingleValue because Event -> "Power Up/ Shut Down" 
         public DateTime DateTime
         {
             get

@@ -469,7 +469,7 @@ namespace LANMEMEX.ELD.Models.CSV
                 // The section numbers 1 to 11 are the Description values in the section-header
                 // lookup. Each must appear exactly once, so one loop reports missing sections and
                 // the other reports duplicates.
-                for (var i = 1; i <= 11; i++)
+                for (var i = (int)SectionHeaderValues.ELDFileSectionHeader; i <= (int)SectionHeaderValues.EndOfFile; i++)
                 {
                     if (Lines.Where(x => x is SectionHeaderLine && (int)(x as SectionHeaderLine).Section == i).Count() == 0)
                     {
@@ -479,7 +479,7 @@ namespace LANMEMEX.ELD.Models.CSV
                             ));
                     }
                 }
-                for (var i = 1; i <= 11; i++)
+                for (var i = (int)SectionHeaderValues.ELDFileSectionHeader; i <= (int)SectionHeaderValues.EndOfFile; i++)
                 {
                     if (Lines.Where(x => x is SectionHeaderLine && (int)(x as SectionHeaderLine).Section == i).Count() > 1)
                     {

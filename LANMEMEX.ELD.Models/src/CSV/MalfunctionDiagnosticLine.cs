@@ -43,7 +43,7 @@ namespace LANMEMEX.ELD.Models.CSV
         /// The event type is fixed at 7, MalfunctionDiagnostic, so only the code value comes from
         /// the line.
         /// </summary>
-        public EventCode Code { get { return _repo.GetEventCode(7, Values[1]); } } //All malfunctions have the same connd type
+        public EventCode Code { get { return _repo.GetEventCode((int)EventType.MalfunctionDiagnostic, Values[1]); } } //All malfunctions have the same connd type
         public GenericLookupValue MalfunctionOrDiagnosticCode { get { return _repo.GetGenericLookupValue(LookupSet.MalfunctionOrDiagnosticCode, Values[2]); } }
         /// <summary>
         /// Date and time are joined and read as MMddyyHHmmss, so "010218" and "134500" give 2 Jan

@@ -13,14 +13,14 @@ namespace LANMEMEX.ELD.Models.Lookups
         /// </summary>
         public static implicit operator EventCode(DutyStatus status)
         {
-            return new EventCode { ID = (int)status, Key = ((int)status).ToString(), EventType = new GenericLookupValue { ID = 1, Key = "1" } };
+            return new EventCode { ID = (int)status, Key = ((int)status).ToString(), EventType = new GenericLookupValue { ID = (int)Models.EventType.DutyStatusChange, Key = "1" } };
         }
 
         public static implicit operator DutyStatus(EventCode code)
         {
             // Any other event type throws. A null code or null EventType throws a null reference
             // exception instead.
-            if (code.EventType.ID == 1)
+            if (code.EventType.ID == (int)Models.EventType.DutyStatusChange)
             {
                 return (DutyStatus)code.ID.Value;
             }                

@@ -136,9 +136,9 @@ namespace LANMEMEX.ELD.Models.Registration
       [IgnoreDataMember]
       public RegistrationStatus RegistrationStatus {
          get {
-            // A missing status or status ID maps to the enum value 11; any other lookup ID is cast
+            // A missing status or status ID maps to Unknown; any other lookup ID is cast
             // directly, so IDs with no matching enum member yield an unnamed value.
-            return (RegistrationStatus)(Status?.ID ?? 11);
+            return (RegistrationStatus)(Status?.ID ?? (int)RegistrationStatus.Unknown);
          }
       }
 

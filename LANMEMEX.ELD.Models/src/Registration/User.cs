@@ -29,9 +29,9 @@ namespace LANMEMEX.ELD.Models.Registration
       public LANMEMEX.ELD.Models.Lookups.GenericLookupValue Status { get; set; }
 
       /// <summary>
-      /// A missing status or status ID maps to enum value 11, as on Device.
+      /// A missing status or status ID maps to Unknown, as on Device.
       /// </summary>
-      public RegistrationStatus RegistrationStatus => (RegistrationStatus)(Status?.ID ?? 11);
+      public RegistrationStatus RegistrationStatus => (RegistrationStatus)(Status?.ID ?? (int)RegistrationStatus.Unknown);
 
       [Required]
       public string Title { get; set; }
