@@ -869,52 +869,53 @@ namespace LANMEMEX.ELD.Models
                 }
                 
                 //70h violation
-                var fTD = new List<TimeSpan>();
+                var dailyOnDutyTimes = new List<TimeSpan>();
                 // Multi-day duty is rolled over Days; a floating reset on a day clears the earlier
                 // days' totals.
                 foreach (var day in Days)
                 {
                     if (floatingResetPeriodStarts.Any(x => DateTimeInDay(x, day)))
                     {
-                        fTD.Clear();
+                        dailyOnDutyTimes.Clear();
                     }
-                    var ed = GetDailyHeader(day);
-                    var dr = ed.DriverDutyTime;
-                    fTD.Add(dr[DutyStatus.Driving] + dr[DutyStatus.OnDutyNotDriving]);
+                    var dailyHeader = GetDailyHeader(day);
+                    var driverDutyTime = dailyHeader.DriverDutyTime;
+                    dailyOnDutyTimes.Add(driverDutyTime[DutyStatus.Driving] + driverDutyTime[DutyStatus.OnDutyNotDriving]);
                     // The window keeps at most MultidayBasis days; e.g. with 8, the ninth day
                     // drops the first.
-                    if (fTD.Count() > MultidayBasis) { fTD.RemoveAt(0); }
-                    var fS = fTD.Select(x => x.TotalSeconds).Sum();
-                    if (fS > ruleSetRules.MaxFloatingOnDutyTime)
+                    if (dailyOnDutyTimes.Count() > MultidayBasis) { dailyOnDutyTimes.RemoveAt(0); }
+                    var floatingOnDutySeconds = dailyOnDutyTimes.Select(x => x.TotalSeconds).Sum();
+                    if (floatingOnDutySeconds > ruleSetRules.MaxFloatingOnDutyTime)
                     {
                         //Subtract statuses over 70h from previousEvent to the day full rate
-                        TimeSpan dST = dr[DutyStatus.Driving] + dr[DutyStatus.OnDutyNotDriving];
-                        // tA is the on-duty seconds of this day still allowed before the multi-day
-                        // limit is exceeded.
-                        double tA = dST.TotalSeconds - (fS - ruleSetRules.MaxFloatingOnDutyTime);
-                        double tC = 0;
-                        bool oE = false;
-                        foreach (var dTR in ed.DutyStatusPeriods.Where(x => (x.Item3 == DutyStatus.Driving || x.Item3 == DutyStatus.OnDutyNotDriving)).OrderBy(x => x.Item1))
+                        TimeSpan dayOnDutyTime = driverDutyTime[DutyStatus.Driving] + driverDutyTime[DutyStatus.OnDutyNotDriving];
+                        // allowedSeconds is the on-duty time of this day still allowed before the
+                        // multi-day limit is exceeded.
+                        double allowedSeconds = dayOnDutyTime.TotalSeconds - (floatingOnDutySeconds - ruleSetRules.MaxFloatingOnDutyTime);
+                        double countedSeconds = 0;
+                        bool limitExceeded = false;
+                        foreach (var dutyPeriod in dailyHeader.DutyStatusPeriods.Where(x => (x.Item3 == DutyStatus.Driving || x.Item3 == DutyStatus.OnDutyNotDriving)).OrderBy(x => x.Item1))
                         {
-                            if (oE && dTR.Item3 == DutyStatus.Driving)
+                            if (limitExceeded && dutyPeriod.Item3 == DutyStatus.Driving)
                             {
-                                vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, dTR.Item1));
+                                vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, dutyPeriod.Item1));
                             }
-                            else if (!oE)
+                            else if (!limitExceeded)
                             {
                                 // Each period is shortened by one second, apparently so touching
                                 // periods are not double counted.
-                                tC += (dTR.Item2 - dTR.Item1).TotalSeconds - 1;
-                                if (tC >= tA)
+                                countedSeconds += (dutyPeriod.Item2 - dutyPeriod.Item1).TotalSeconds - 1;
+                                if (countedSeconds >= allowedSeconds)
                                 {
                                     // Once allowed time is used up, the crossing point and every
                                     // later driving period are reported.
-                                    oE = true;
-                                    if (dTR.Item3 == DutyStatus.Driving)
+                                    limitExceeded = true;
+                                    if (dutyPeriod.Item3 == DutyStatus.Driving)
                                     {
-                                        // Placed at the crossing point inside this period, tC - tA
-                                        // before its end, but never before the period start.
-                                        vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, new[] { dTR.Item2.AddSeconds(tA - tC), dTR.Item1 }.Max()));
+                                        // Placed at the crossing point inside this period,
+                                        // countedSeconds - allowedSeconds before its end, but never
+                                        // before the period start.
+                                        vio.Add(_repo.GetViolation(ruleSetRules.WeekViolationID, new[] { dutyPeriod.Item2.AddSeconds(allowedSeconds - countedSeconds), dutyPeriod.Item1 }.Max()));
                                     }
                                 }
                             }

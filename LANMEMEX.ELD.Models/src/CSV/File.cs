@@ -685,37 +685,37 @@ namespace LANMEMEX.ELD.Models.CSV
             // and the report is still built.
             var errorLines = Errors.Where(x => x.ErrorType == ValidationStatus.Error).Select(x => x.Line).Distinct();
             
-            // update Driver info if there are no structure errors in the driver record
-            var driverHeaderSegment = Lines.Where(x => x is HeaderSegmentCarrierLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCarrierLine>().FirstOrDefault();
+            // the header segments that have no structure errors
+            var carrierHeaderSegment = Lines.Where(x => x is HeaderSegmentCarrierLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCarrierLine>().FirstOrDefault();
             var cmvHeaderSegment = Lines.Where(x => x is HeaderSegmentCMVLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCMVLine>().FirstOrDefault();
-            var driverCoHeaderSegment = Lines.Where(x => x is HeaderSegmentCoDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCoDriverLine>().FirstOrDefault();
-            var driverDriverHeaderSegment = Lines.Where(x => x is HeaderSegmentDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentDriverLine>().FirstOrDefault();
-            var eldhse = Lines.Where(x => x is HeaderSegmentELDInfoLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentELDInfoLine>().FirstOrDefault();
+            var coDriverHeaderSegment = Lines.Where(x => x is HeaderSegmentCoDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCoDriverLine>().FirstOrDefault();
+            var driverHeaderSegment = Lines.Where(x => x is HeaderSegmentDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentDriverLine>().FirstOrDefault();
+            var eldInfoHeaderSegment = Lines.Where(x => x is HeaderSegmentELDInfoLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentELDInfoLine>().FirstOrDefault();
             var locationHeaderSegment = Lines.Where(x => x is HeaderSegmentLocationLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentLocationLine>().FirstOrDefault();
-            var shippingsHeaderSegment = Lines.Where(x => x is HeaderSegmentShippingLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentShippingLine>().FirstOrDefault();
+            var shippingHeaderSegment = Lines.Where(x => x is HeaderSegmentShippingLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentShippingLine>().FirstOrDefault();
 
             var erod = new EROD()
             {
                 OutputFile = this,
                 Id = id,
-                DOTNumber = driverHeaderSegment?.DOTNumber ?? 0,
-                CarrierName = driverHeaderSegment != null ? driverHeaderSegment.CarrierName : "",
-                MultidayBasis = driverHeaderSegment?.MultidayBasisUsed ?? 0,
-                DayStartTime = driverHeaderSegment?.Hour24PeriodStartTime.TimeOfDay ?? new TimeSpan(),
-                UTCOffset = driverHeaderSegment?.UTCOffset ?? new TimeSpan(),
-                ShippingDocumentNumber = shippingsHeaderSegment != null ? shippingsHeaderSegment.ShippingDocumentNumber : "",
-                ExemptDriverConfiguration = shippingsHeaderSegment != null ? shippingsHeaderSegment.ExemptDriverConfiguration : new GenericLookupValue(),
-                CurrentDateTime = (locationHeaderSegment == null || driverHeaderSegment == null) ? new DateTimeOffset() : new DateTimeOffset(locationHeaderSegment.CurrentDateTime, driverHeaderSegment.UTCOffset),
+                DOTNumber = carrierHeaderSegment?.DOTNumber ?? 0,
+                CarrierName = carrierHeaderSegment != null ? carrierHeaderSegment.CarrierName : "",
+                MultidayBasis = carrierHeaderSegment?.MultidayBasisUsed ?? 0,
+                DayStartTime = carrierHeaderSegment?.Hour24PeriodStartTime.TimeOfDay ?? new TimeSpan(),
+                UTCOffset = carrierHeaderSegment?.UTCOffset ?? new TimeSpan(),
+                ShippingDocumentNumber = shippingHeaderSegment != null ? shippingHeaderSegment.ShippingDocumentNumber : "",
+                ExemptDriverConfiguration = shippingHeaderSegment != null ? shippingHeaderSegment.ExemptDriverConfiguration : new GenericLookupValue(),
+                CurrentDateTime = (locationHeaderSegment == null || carrierHeaderSegment == null) ? new DateTimeOffset() : new DateTimeOffset(locationHeaderSegment.CurrentDateTime, carrierHeaderSegment.UTCOffset),
                 CurrentLocation = locationHeaderSegment != null ? locationHeaderSegment.GetLocation() : new Location(),
                 CurrentTotalVehicleMiles = locationHeaderSegment != null ? locationHeaderSegment.CurrentTotalVehicleMiles : 0,
                 CurrentTotalEngineHours = locationHeaderSegment != null ? locationHeaderSegment.CurrentTotalEngineHours : 0d,
-                ELDRegistrationId = eldhse != null ? eldhse.ELDRegistrationId : "",
-                ELDVendorId = eldhse != null ? eldhse.ELDVendorId : "",
-                ELDAuthenticationValue = eldhse != null ? eldhse.ELDAuthenticationValue : "",
-                OutputFileComment = eldhse != null ? eldhse.OutputFileComment : "",
+                ELDRegistrationId = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDRegistrationId : "",
+                ELDVendorId = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDVendorId : "",
+                ELDAuthenticationValue = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDAuthenticationValue : "",
+                OutputFileComment = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.OutputFileComment : "",
                 TrailerNumbers = cmvHeaderSegment != null ? cmvHeaderSegment.TrailerNumbers : new string[] { },
-                Driver = driverDriverHeaderSegment != null ? driverDriverHeaderSegment.ToDriver() : new Driver() { LicenseState = new State() },
-                CoDriver = driverCoHeaderSegment != null ? driverCoHeaderSegment.ToDriver() : new Driver(),
+                Driver = driverHeaderSegment != null ? driverHeaderSegment.ToDriver() : new Driver() { LicenseState = new State() },
+                CoDriver = coDriverHeaderSegment != null ? coDriverHeaderSegment.ToDriver() : new Driver(),
                 CMV = cmvHeaderSegment != null ? cmvHeaderSegment.ToCMV() : new CMV() { VIN = new VIN() },
                 ValidationStatus = this.ValidationStatus,
             };
@@ -794,36 +794,36 @@ namespace LANMEMEX.ELD.Models.CSV
 
             var errorLines = Errors.Where(x => x.ErrorType == ValidationStatus.Error).Select(x => x.Line).Distinct();
 
-            // update Driver info if there are no structure errors in the driver record
-            var driverHeaderSegment = Lines.Where(x => x is HeaderSegmentCarrierLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCarrierLine>().FirstOrDefault();
+            // the header segments that have no structure errors
+            var carrierHeaderSegment = Lines.Where(x => x is HeaderSegmentCarrierLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCarrierLine>().FirstOrDefault();
             var cmvHeaderSegment = Lines.Where(x => x is HeaderSegmentCMVLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCMVLine>().FirstOrDefault();
-            var driverCoHeaderSegment = Lines.Where(x => x is HeaderSegmentCoDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCoDriverLine>().FirstOrDefault();
-            var driverDriverHeaderSegment = Lines.Where(x => x is HeaderSegmentDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentDriverLine>().FirstOrDefault();
-            var eldhse = Lines.Where(x => x is HeaderSegmentELDInfoLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentELDInfoLine>().FirstOrDefault();
+            var coDriverHeaderSegment = Lines.Where(x => x is HeaderSegmentCoDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentCoDriverLine>().FirstOrDefault();
+            var driverHeaderSegment = Lines.Where(x => x is HeaderSegmentDriverLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentDriverLine>().FirstOrDefault();
+            var eldInfoHeaderSegment = Lines.Where(x => x is HeaderSegmentELDInfoLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentELDInfoLine>().FirstOrDefault();
             var locationHeaderSegment = Lines.Where(x => x is HeaderSegmentLocationLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentLocationLine>().FirstOrDefault();
-            var shippingsHeaderSegment = Lines.Where(x => x is HeaderSegmentShippingLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentShippingLine>().FirstOrDefault();
+            var shippingHeaderSegment = Lines.Where(x => x is HeaderSegmentShippingLine && !errorLines.Contains(x.LineNumber) && x.IsValidated).Cast<HeaderSegmentShippingLine>().FirstOrDefault();
 
             var erod = new EROD()
             {
                 OutputFile = this,
-                DOTNumber = driverHeaderSegment?.DOTNumber ?? 0,
-                CarrierName = driverHeaderSegment != null ? driverHeaderSegment.CarrierName : "",
-                MultidayBasis = driverHeaderSegment?.MultidayBasisUsed ?? 0,
-                DayStartTime = driverHeaderSegment?.Hour24PeriodStartTime.TimeOfDay ?? new TimeSpan(),
-                UTCOffset = driverHeaderSegment?.UTCOffset ?? new TimeSpan(),
-                ShippingDocumentNumber = shippingsHeaderSegment != null ? shippingsHeaderSegment.ShippingDocumentNumber : "",
-                ExemptDriverConfiguration = shippingsHeaderSegment != null ? shippingsHeaderSegment.ExemptDriverConfiguration : new GenericLookupValue(),
-                CurrentDateTime = (locationHeaderSegment == null || driverHeaderSegment == null) ? new DateTimeOffset() : new DateTimeOffset(locationHeaderSegment.CurrentDateTime, driverHeaderSegment.UTCOffset),
+                DOTNumber = carrierHeaderSegment?.DOTNumber ?? 0,
+                CarrierName = carrierHeaderSegment != null ? carrierHeaderSegment.CarrierName : "",
+                MultidayBasis = carrierHeaderSegment?.MultidayBasisUsed ?? 0,
+                DayStartTime = carrierHeaderSegment?.Hour24PeriodStartTime.TimeOfDay ?? new TimeSpan(),
+                UTCOffset = carrierHeaderSegment?.UTCOffset ?? new TimeSpan(),
+                ShippingDocumentNumber = shippingHeaderSegment != null ? shippingHeaderSegment.ShippingDocumentNumber : "",
+                ExemptDriverConfiguration = shippingHeaderSegment != null ? shippingHeaderSegment.ExemptDriverConfiguration : new GenericLookupValue(),
+                CurrentDateTime = (locationHeaderSegment == null || carrierHeaderSegment == null) ? new DateTimeOffset() : new DateTimeOffset(locationHeaderSegment.CurrentDateTime, carrierHeaderSegment.UTCOffset),
                 CurrentLocation = locationHeaderSegment != null ? locationHeaderSegment.GetLocation() : new Location(),
                 CurrentTotalVehicleMiles = locationHeaderSegment != null ? locationHeaderSegment.CurrentTotalVehicleMiles : 0,
                 CurrentTotalEngineHours = locationHeaderSegment != null ? locationHeaderSegment.CurrentTotalEngineHours : 0d,
-                ELDRegistrationId = eldhse != null ? eldhse.ELDRegistrationId : "",
-                ELDVendorId = eldhse != null ? eldhse.ELDVendorId : "",
-                ELDAuthenticationValue = eldhse != null ? eldhse.ELDAuthenticationValue : "",
-                OutputFileComment = eldhse != null ? eldhse.OutputFileComment : "",
+                ELDRegistrationId = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDRegistrationId : "",
+                ELDVendorId = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDVendorId : "",
+                ELDAuthenticationValue = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.ELDAuthenticationValue : "",
+                OutputFileComment = eldInfoHeaderSegment != null ? eldInfoHeaderSegment.OutputFileComment : "",
                 TrailerNumbers = cmvHeaderSegment != null ? cmvHeaderSegment.TrailerNumbers : new string[] { },
-                Driver = driverDriverHeaderSegment != null ? driverDriverHeaderSegment.ToDriver() : new Driver() { LicenseState = new State() },
-                CoDriver = driverCoHeaderSegment != null ? driverCoHeaderSegment.ToDriver() : new Driver(),
+                Driver = driverHeaderSegment != null ? driverHeaderSegment.ToDriver() : new Driver() { LicenseState = new State() },
+                CoDriver = coDriverHeaderSegment != null ? coDriverHeaderSegment.ToDriver() : new Driver(),
                 CMV = cmvHeaderSegment != null ? cmvHeaderSegment.ToCMV() : new CMV() { VIN = new VIN() },
             };
 
@@ -862,17 +862,17 @@ namespace LANMEMEX.ELD.Models.CSV
                     // Trailing commas are removed, then the last two characters, which hold the
                     // old check value, are dropped. For example, "a,b,3F" gives "a,b," as the text
                     // to check.
-                    var t = line.TrimEnd(',').Substring(0, line.TrimEnd(',').Length - 2);
-                    var lineValue = Helper.ToChecksumValue(t);
+                    var stringToCheck = line.TrimEnd(',').Substring(0, line.TrimEnd(',').Length - 2);
+                    var lineValue = Helper.ToChecksumValue(stringToCheck);
                     // The line value is cut to 8 bits, rotated left by 3 and XORed with
                     // LINE_DATA_CHECK_XOR_VALUE, matching how each line's check is computed.
-                    var a = (byte)lineValue;
-                    var r = Helper.RotateLeft(a, 3);
-                    var x = (byte)(r ^ LINE_DATA_CHECK_XOR_VALUE);
-                    checksums.Add(x);
+                    var checkSumByte = (byte)lineValue;
+                    var leftShiftValue = Helper.RotateLeft(checkSumByte, 3);
+                    var checkByte = (byte)(leftShiftValue ^ LINE_DATA_CHECK_XOR_VALUE);
+                    checksums.Add(checkByte);
                     // Only the old check value is replaced. Trailing commas are kept after it,
                     // even though they were excluded from the checksum text.
-                    outputLines.Add(t + Helper.ToHex(x) + line.Substring(t.Length + 2));
+                    outputLines.Add(stringToCheck + Helper.ToHex(checkByte) + line.Substring(stringToCheck.Length + 2));
                 }
                 else
                 {

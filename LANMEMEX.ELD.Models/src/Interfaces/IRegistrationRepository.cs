@@ -61,7 +61,7 @@ namespace LANMEMEX.ELD.Models.Interfaces
 
 		Provider GetVendor(Guid id);
 
-		void UpsertVendor(Provider vendor, Guid userIda);
+		void UpsertVendor(Provider vendor, Guid userId);
 
 		void SetVendorStatus(Guid vendorId, Guid approverId, RegistrationStatus statusId, string comment);
 
