@@ -174,12 +174,12 @@ namespace LANMEMEX.ELD.Models
                     if (end > 0)
                     {
                         // Max() throws if AllEventsForDay is empty.
-                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).Max().AddSeconds(1), (DutyStatus)end));
+                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).Max().AddSeconds(1), end));
                     }
                     else 
                     {
                         // A day with no events at all ends one second after its start.
-                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).DefaultIfEmpty(DayStart).Max().AddSeconds(1), (DutyStatus)(StartingDutyStatus ?? DutyStatus.OffDuty)));
+                        statuses.Add(new Tuple<DateTimeOffset, DutyStatus>(AllEventsForDay.Select(x => x.DateTime).DefaultIfEmpty(DayStart).Max().AddSeconds(1), StartingDutyStatus ?? DutyStatus.OffDuty));
                     }
                 }
 
@@ -234,9 +234,7 @@ namespace LANMEMEX.ELD.Models
                 return DutyStatus.OffDuty;
             }
 
-            var status = 0;
-
-            status = DutyStatusPeriods.Where(x => x.Item1 <= e.DateTime && x.Item2 > e.DateTime)
+            var status = DutyStatusPeriods.Where(x => x.Item1 <= e.DateTime && x.Item2 > e.DateTime)
                 .OrderBy(x => x.Item1).Select(x => (int)x.Item3).FirstOrDefault();
 
             // Zero means no period matched, because the enum cast of a matched period is taken to

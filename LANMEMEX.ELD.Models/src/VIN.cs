@@ -26,7 +26,7 @@ namespace LANMEMEX.ELD.Models
         public VIN(string value)
         {
             Value = (value ?? string.Empty).TrimStart('-');
-            ManuallyEntered = (value ?? string.Empty).StartsWith("-") ? true : false;
+            ManuallyEntered = (value ?? string.Empty).StartsWith("-");
         }
 
         [DataMember]

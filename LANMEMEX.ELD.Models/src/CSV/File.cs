@@ -119,7 +119,7 @@ namespace LANMEMEX.ELD.Models.CSV
             // Every run that FindDelimInUse picked is turned into a single CR before splitting.
             // For example, a body using "\r\n" throughout becomes CR-only, and no stray "\n" is
             // left at the start of each line.
-            var lines = string.IsNullOrEmpty(delimInUse) ? Body.Split('\r') : Body.Replace(FindDelimInUse(Body), "\r").Split('\r');
+            var lines = string.IsNullOrEmpty(delimInUse) ? Body.Split('\r') : Body.Replace(delimInUse, "\r").Split('\r');
 
 
             Lines = new FileLine[lines.Length];
@@ -260,7 +260,7 @@ namespace LANMEMEX.ELD.Models.CSV
                     // Text before any header, or after the end-of-file block, is typed as
                     // UnknownLine, unless it is blank.
                     default:
-                        Lines[i] = !string.IsNullOrWhiteSpace(lines[i]) ? (FileLine)new UnknownLine(lines[i], i + 1, _val) : (FileLine)new EmptyLine(lines[i], i + 1, _val);
+                        Lines[i] = !string.IsNullOrWhiteSpace(lines[i]) ? new UnknownLine(lines[i], i + 1, _val) : (FileLine)new EmptyLine(lines[i], i + 1, _val);
                         break;
                 }
             
