@@ -41,7 +41,7 @@ namespace eRODS.Tests
             int port = int.Parse(new SqlConnectionStringBuilder(connectionString).DataSource.Split(',')[1]);
             string standIn = Path.Combine(RepositoryRoot, "stubs", "SqlServer", "bin", Configuration, "net10.0", "SqlServer.dll");
             string database = Path.Combine(Path.GetTempPath(), $"eRODS-tests-{Guid.NewGuid():N}.mdf");
-            Start("dotnet", $"\"{standIn}\" create \"{Path.Combine(RepositoryRoot, "003_LANMEMEXELDDataLocal", "DB", "ELD.sql")}\" \"{database}\"").WaitForExit();
+            Start("dotnet", $"\"{standIn}\" create \"{Path.Combine(RepositoryRoot, "LANMEMEX.ELD.Data.Local", "DB", "ELD.sql")}\" \"{database}\"").WaitForExit();
             return new Server(Start("dotnet", $"\"{standIn}\" serve {port} \"{database}\""), port, database);
         }
 
