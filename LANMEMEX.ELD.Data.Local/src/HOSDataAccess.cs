@@ -80,15 +80,8 @@ namespace LANMEMEX.ELD.Data.Local
                 {
                     for (var i = 0; i <= (parmName.Length - 1); i++)
                     {
-                        string pName = null;
-                        SqlDbType pType = SqlDbType.BigInt;
-                        object pValue = null;
-                        pName = parmName[i];
-                        pType = parmType[i];
                         // A C# null is not sent as SQL NULL, so it is replaced with DBNull.Value.
-                        pValue = parmValue[i] == null ? DBNull.Value : parmValue[i];
-
-                        Cmd.Parameters.Add(pName, pType).Value = pValue;
+                        Cmd.Parameters.Add(parmName[i], parmType[i]).Value = parmValue[i] == null ? DBNull.Value : parmValue[i];
                     }
                 }
 
@@ -114,8 +107,6 @@ namespace LANMEMEX.ELD.Data.Local
     /// <param name="parmValue"></param>
     private static void Execute_SP_Only(string SPName, string[] parmName, SqlDbType[] parmType, object[] parmValue)
     {
-        // Unused. No result set is read here.
-        var dt = new DataTable();
         using (var Con = new SqlConnection(ConnectionString))
         {
             Con.Open();
@@ -128,14 +119,7 @@ namespace LANMEMEX.ELD.Data.Local
             {
                 for (var i = 0; i <= (parmName.Length - 1); i++)
                 {
-                    string pName = null;
-                    SqlDbType pType = SqlDbType.BigInt;
-                    object pValue = null;
-                    pName = parmName[i];
-                    pType = parmType[i];
-                    pValue = parmValue[i] == null ? DBNull.Value : parmValue[i];
-
-                    Cmd.Parameters.Add(pName, pType).Value = pValue;
+                    Cmd.Parameters.Add(parmName[i], parmType[i]).Value = parmValue[i] == null ? DBNull.Value : parmValue[i];
                 }
             }
 
@@ -176,16 +160,16 @@ namespace LANMEMEX.ELD.Data.Local
                 else if (values[i].GetType().IsArray)
                 {
                     //for arrays, enumerate through them
-                    Array kee = (Array)values[i];
-                    foreach (object ob in kee)
+                    Array array = (Array)values[i];
+                    foreach (object element in array)
                     {
-                        if (ob == null)
+                        if (element == null)
                         {
                             hash += "{<%null%>}";
                         }
                         else
                         {
-                            hash += ob.ToString();
+                            hash += element.ToString();
                         }
                     }
                 }
@@ -234,13 +218,13 @@ namespace LANMEMEX.ELD.Data.Local
     {
         // Only non-Input slots are filled. Input slots stay null so that mergeValues never
         // overwrites caller inputs.
-        var kees = new object[values.Length];
+        var cachedValues = new object[values.Length];
         for (var i = 0; i < values.Length; i++)
         {
             if (dir[i] != ParameterDirection.Input)
-                kees[i] = values[i];
+                cachedValues[i] = values[i];
         }
-        return kees;
+        return cachedValues;
     }
 
     #endregion

@@ -46,7 +46,7 @@ namespace LANMEMEX.ELD.Data.Local
         private string GetLookupKey(string function, params object[] ps)
         {
             // Array arguments are joined with "+" and the rest with "|", so GetGenericLookupValues
-            // with StateProvince yields "GetGenericLookupValues-StateProvince". An array that is
+            // with State yields "GetGenericLookupValues-State". An array that is
             // not object[] (for example int[]) makes the as cast null, and a null argument throws
             // on GetType.
             return $"{function}-{String.Join("|", ps.Select(x => x.GetType().IsArray ? String.Join("+", x as object[]) : x))}";
@@ -166,7 +166,7 @@ namespace LANMEMEX.ELD.Data.Local
                 catch { }
             }
 
-            List<GenericLookupValue> valu = ValidationDataAccess.getLookupSetValues((int)lookup, "N")
+            List<GenericLookupValue> values = ValidationDataAccess.getLookupSetValues((int)lookup, "N")
                 .AsEnumerable()
                 .Select(v => new GenericLookupValue()
                 {
@@ -181,8 +181,8 @@ namespace LANMEMEX.ELD.Data.Local
                        v.Field<string>("lookup_value_short")
                 })
                 .ToList();
-            ResultCache.Add(cacheKey, valu, DateTimeOffset.Now.AddMinutes(10));
-            return valu;
+            ResultCache.Add(cacheKey, values, DateTimeOffset.Now.AddMinutes(10));
+            return values;
         }
 
         public DateTimeOffset GetLastRepositoryUpdateDate()
@@ -259,7 +259,7 @@ namespace LANMEMEX.ELD.Data.Local
                         Pattern = v["regexp_text"] is string ? LoadRegex(v["regexp_text"] as string) : null,
                         RegexPattern = v["regexp_text"] as string,
                         ValidValues = v["lookup_id"] == DBNull.Value ? null :
-                            ValidationDataAccess.getLookupSetValues((int)Convert.ToInt32(v["lookup_id"]), "N")
+                            ValidationDataAccess.getLookupSetValues(Convert.ToInt32(v["lookup_id"]), "N")
                             .AsEnumerable().Select(lv => lv.Field<string>("lookup_key")).ToArray(),
                         DataType = (DataType)(Convert.ToInt32(v["data_type_id"])),
                         DataTypeErrorMessageId = v["data_type_error_message_id"] == DBNull.Value ?

@@ -81,16 +81,9 @@ namespace LANMEMEX.ELD.Data.Local
                 {
                     for (var i = 0; i <= (parmName.Length - 1); i++)
                     {
-                        string pName = null;
-                        SqlDbType pType = SqlDbType.BigInt;
-                        object pValue = null;
-                        pName = parmName[i];
-                        pType = parmType[i];
                         // ADO.NET does not send a C# null as SQL NULL, so null values are mapped
                         // to DBNull.Value before binding.
-                        pValue = parmValue[i] == null ? DBNull.Value : parmValue[i];
-
-                        Cmd.Parameters.Add(pName, pType).Value = pValue;
+                        Cmd.Parameters.Add(parmName[i], parmType[i]).Value = parmValue[i] == null ? DBNull.Value : parmValue[i];
                     }
                 }
 
@@ -117,8 +110,6 @@ namespace LANMEMEX.ELD.Data.Local
     /// <param name="parmValue"></param>
     private static void Execute_SP_Only(string SPName, string[] parmName, SqlDbType[] parmType, object[] parmValue)
     {
-        // Unused. This method returns nothing, so no result set is read.
-        var dt = new DataTable();
         using (var Con = new SqlConnection(ConnectionString))
         {
             Con.Open();
@@ -131,14 +122,7 @@ namespace LANMEMEX.ELD.Data.Local
             {
                 for (var i = 0; i <= (parmName.Length - 1); i++)
                 {
-                    string pName = null;
-                    SqlDbType pType = SqlDbType.BigInt;
-                    object pValue = null;
-                    pName = parmName[i];
-                    pType = parmType[i];
-                    pValue = parmValue[i] == null ? DBNull.Value : parmValue[i];
-
-                    Cmd.Parameters.Add(pName, pType).Value = pValue;
+                    Cmd.Parameters.Add(parmName[i], parmType[i]).Value = parmValue[i] == null ? DBNull.Value : parmValue[i];
                 }
             }
 
@@ -180,16 +164,16 @@ namespace LANMEMEX.ELD.Data.Local
                 else if (values[i].GetType().IsArray)
                 {
                     //for arrays, enumerate through them
-                    Array kee = (Array)values[i];
-                    foreach (object ob in kee)
+                    Array array = (Array)values[i];
+                    foreach (object element in array)
                     {
-                        if (ob == null)
+                        if (element == null)
                         {
                             hash += "{<%null%>}";
                         }
                         else
                         {
-                            hash += ob.ToString();
+                            hash += element.ToString();
                         }
                     }
                 }
@@ -238,13 +222,13 @@ namespace LANMEMEX.ELD.Data.Local
     {
         // Slots for Input parameters stay null, so a cached array keeps only output-side values,
         // in the same index positions that mergeValues reads back.
-        var kees = new object[values.Length];
+        var cachedValues = new object[values.Length];
         for (var i = 0; i < values.Length; i++)
         {
             if (dir[i] != ParameterDirection.Input)
-                kees[i] = values[i];
+                cachedValues[i] = values[i];
         }
-        return kees;
+        return cachedValues;
     }
 
     #endregion

@@ -67,19 +67,11 @@ namespace LANMEMEX.ELD.Data.Local
                     {
                         for (int x = 0; x <= parmName.Length - 1; x++)
                         {
-                            string prmName = null;
-                            SqlDbType prmType = SqlDbType.BigInt;
-                            object prmValue = null;
-
-                            prmName = parmName[x];
-                            prmType = parmType[x];
                             // A null value is sent as DBNull.Value. SqlClient does not send a
                             // parameter whose Value is null, so without this a null would reach
                             // the procedure as "not supplied" rather than SQL NULL. For example, a
                             // null decimal? id arrives in the procedure as NULL.
-                            prmValue = parmValue[x] ?? DBNull.Value;
-
-                            cmd.Parameters.Add(prmName, prmType).Value = prmValue;
+                            cmd.Parameters.Add(parmName[x], parmType[x]).Value = parmValue[x] ?? DBNull.Value;
                         }
                     }
 
@@ -107,8 +99,6 @@ namespace LANMEMEX.ELD.Data.Local
             SqlDbType[] parmType,
             object[] parmValue)
         {
-            DataTable dt = new DataTable();
-
             using (SqlConnection conn = new SqlConnection(ConnectionString))
             {
                 conn.Open();
@@ -121,15 +111,7 @@ namespace LANMEMEX.ELD.Data.Local
                 {
                     for (int x = 0; x <= parmName.Length - 1; x++)
                     {
-                        string prmName = null;
-                        SqlDbType prmType = SqlDbType.BigInt;
-                        object prmValue = null;
-
-                        prmName = parmName[x];
-                        prmType = parmType[x];
-                        prmValue = parmValue[x] ?? DBNull.Value;
-
-                        cmd.Parameters.Add(prmName, prmType).Value = prmValue;
+                        cmd.Parameters.Add(parmName[x], parmType[x]).Value = parmValue[x] ?? DBNull.Value;
                     }
                 }
 
@@ -195,13 +177,13 @@ namespace LANMEMEX.ELD.Data.Local
         {
             // This returns a new array the same length as values. Input slots stay null and only
             // non-Input slots are copied. This keeps the index positions that mergeValues expects.
-            object[] cacheValuesss = new object[values.Length];
+            object[] cachedValues = new object[values.Length];
 
             for (int i = 0; i < values.Length; i++)
             {
-                if (dir[i] != ParameterDirection.Input) cacheValuesss[i] = values[i];
+                if (dir[i] != ParameterDirection.Input) cachedValues[i] = values[i];
             }
-            return cacheValuesss;
+            return cachedValues;
         }
 
         /// <summary>
