@@ -23,7 +23,7 @@ namespace eRODS.Tests
 
         public LauncherTests()
         {
-            DirectoryCopy.Copy(Path.Combine(SqlServerFixture.RepositoryRoot, "002_eRODSLauncher", "bin", SqlServerFixture.Configuration, "net48"), Install);
+            DirectoryCopy.Copy(Path.Combine(SqlServerFixture.RepositoryRoot, "eRODSLauncher", "bin", SqlServerFixture.Configuration, "net48"), Install);
         }
 
         private string Install => Path.Combine(root, "install");
