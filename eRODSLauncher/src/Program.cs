@@ -16,7 +16,6 @@ namespace eRODSLauncher
     {
         static bool ApplicationDebugMode = false;
         static string _DebugFlag = "DEBUG";
-        static string _DefaultEventSource = "Application";
         static string appDataPath = Path.Combine(Environment
             .GetFolderPath(Environment.SpecialFolder.ApplicationData), 
             @"LANMEMEX\eRODS");
@@ -49,7 +48,7 @@ namespace eRODSLauncher
             try
             {
                 //Create user temp folder
-                DirectoryInfo di = Directory.CreateDirectory(_FolderLocation);
+                Directory.CreateDirectory(_FolderLocation);
 
             }
             catch (Exception e)
@@ -106,7 +105,6 @@ namespace eRODSLauncher
         /// </summary>
         private static void SetupLocalDB(ref int _LocalDBFileStatusCode, ref int _LocalDBConnectionStatusCode)
         {
-            string _LocalDBConnectionString = @"Server=(LOCALDB)\ELD_SQL_2014;AttachDbFilename=|DataDirectory|\LANMEMEX\ERODS\DB\ELD.MDF;Initial Catalog=ELD;Integrated Security=True;Connect Timeout=120";
             //Get Current Date string for backup folder name
             string BackupFolderName = "DB_BACKUP_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_FFFFFFF");
             //Get DB source folder name
@@ -427,9 +425,7 @@ namespace eRODSLauncher
         //Write event log entries
         private static void CreateWindowEventLog_Debug(string SystemMsg, string EnumDesc)
         {
-            string EventSource;
             string MSGInfo = SystemMsg + "\n" + EnumDesc;
-            EventSource = _DefaultEventSource;
             try
             {
                 using (EventLog ELD_EventLog = new EventLog("ErodsEventLog", ".", "ERODS"))
