@@ -16,7 +16,7 @@ namespace eRODS.Tests
     [Collection("database")]
     public class LocalDataTests
     {
-        public static X509Certificate2 PortalCertificate => new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "001_ERODS", "eRODS.crt"));
+        public static X509Certificate2 PortalCertificate => new X509Certificate2(Path.Combine(SqlServerFixture.RepositoryRoot, "ERODS", "eRODS.crt"));
 
         [Fact]
         public void StatesComeFromTheDatabase()
