@@ -214,7 +214,7 @@ namespace ERODS
             }
             catch { }
 
-            var choofdlog = new CommonOpenFileDialog()
+            var folderDialog = new CommonOpenFileDialog()
             {
                 IsFolderPicker = true,
                 Multiselect = false
@@ -222,19 +222,19 @@ namespace ERODS
 
             if (d == null)
             {
-                choofdlog.RestoreDirectory = true;
+                folderDialog.RestoreDirectory = true;
             }
             else
             {
-                choofdlog.DefaultDirectory = d.RootDirectory.FullName;
+                folderDialog.DefaultDirectory = d.RootDirectory.FullName;
             }
 
 
-            if (choofdlog.ShowDialog() == CommonFileDialogResult.Ok)
+            if (folderDialog.ShowDialog() == CommonFileDialogResult.Ok)
             {
                 bool r = Utility.RunAndCatch(() =>
                 {
-                    File.Copy("ELDUSBTX.txt", Path.Combine(choofdlog.FileName, "ELDUSBTX.txt"), true);
+                    File.Copy("ELDUSBTX.txt", Path.Combine(folderDialog.FileName, "ELDUSBTX.txt"), true);
                 });
                 if (r)
                 {
@@ -420,19 +420,19 @@ namespace ERODS
 
         void OpenFromFilesystem(object sender, ExecutedRoutedEventArgs e)
         {
-            var choofdlog = new CommonOpenFileDialog()
+            var fileDialog = new CommonOpenFileDialog()
             {
                 RestoreDirectory = true,
                 Multiselect = false
             };
-            if (choofdlog.ShowDialog() == CommonFileDialogResult.Ok)
+            if (fileDialog.ShowDialog() == CommonFileDialogResult.Ok)
             {
                 VM.Loading = true;
                 Task.Run(() =>
                 {
                     bool success = Utility.RunAndCatch(() =>
                     {
-                        EROD tmp = LANMEMEX.ELD.Models.CSV.File.FromPath(choofdlog.FileName, _val, _vend).ToEROD();
+                        EROD tmp = LANMEMEX.ELD.Models.CSV.File.FromPath(fileDialog.FileName, _val, _vend).ToEROD();
                         if (tmp.ValidationStatus != ValidationStatus.Error)
                         {
                             tmp.AnalyzeELDOutputFile(_val, _hos);

@@ -19,19 +19,18 @@ namespace ERODS.Converters
             if (values[0] is System.DateTimeOffset && values[1] is IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>>)
             {
                 var eventTime = (System.DateTimeOffset)values[0];
-                var dutyhours = (IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>>)values[1];
+                var dutyPeriods = (IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>>)values[1];
                 // A zero result means no period covers the event time, or the list is empty.
-                dutyStatus = dutyhours.Where(x => x.Item1 <= eventTime && x.Item2 > eventTime).OrderBy(x => x.Item1).Select(x => (int)x.Item3).FirstOrDefault();
+                dutyStatus = dutyPeriods.Where(x => x.Item1 <= eventTime && x.Item2 > eventTime).OrderBy(x => x.Item1).Select(x => (int)x.Item3).FirstOrDefault();
                 if (dutyStatus == 0)
                 {
                     // Falls back to the earliest period's status; with no periods it stays 0.
-                    dutyStatus = dutyhours.OrderBy(x => x.Item1).Select(x => (int)x.Item3).FirstOrDefault();
+                    dutyStatus = dutyPeriods.OrderBy(x => x.Item1).Select(x => (int)x.Item3).FirstOrDefault();
                 }
             }
             // Centers the marker on the row: values[2] is its height and must be a boxed double,
             // else the cast throws. Status 1 and height 24 give 36.
-            var foo = -12.0 + (dutyStatus * 60.0) - ((double)values[2] / 2.0);
-            return foo;
+            return -12.0 + (dutyStatus * 60.0) - ((double)values[2] / 2.0);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

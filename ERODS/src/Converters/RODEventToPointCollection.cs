@@ -19,10 +19,10 @@ namespace ERODS.Converters
             if (values[2] is IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>> && values[1] is System.DateTimeOffset)
             {
                 var totalHours = System.Convert.ToDouble(values[0]);
-                var foo = (IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>>)values[2];
+                var dutyPeriods = (IEnumerable<Tuple<System.DateTimeOffset, System.DateTimeOffset, DutyStatus>>)values[2];
                 var startTime = (System.DateTimeOffset)values[1];
-                var rect = new PointCollection();
-                foreach (var tpl in foo)
+                var points = new PointCollection();
+                foreach (var tpl in dutyPeriods)
                 {
                     var threshhold = tpl.Item1 - startTime;
                     // A period before the grid start is wrapped forward by a day, so it lands on
@@ -33,11 +33,11 @@ namespace ERODS.Converters
                     // X scales elapsed seconds to the width, e.g. 6 hours into a 24 hour grid of
                     // width 960 gives 240; Y gives each status a 60-unit row starting at 48 for
                     // status 1.
-                    rect.Add(new Point(totalHours * (threshhold.TotalSeconds / 86400.0), 48 + (((int)(tpl.Item3) - 1) * 60)));
+                    points.Add(new Point(totalHours * (threshhold.TotalSeconds / 86400.0), 48 + (((int)(tpl.Item3) - 1) * 60)));
                     // Two points per period draw a horizontal segment on its status row.
-                    rect.Add(new Point(totalHours * (endThreshhold.TotalSeconds / 86400.0), 48 + (((int)(tpl.Item3) - 1) * 60)));
+                    points.Add(new Point(totalHours * (endThreshhold.TotalSeconds / 86400.0), 48 + (((int)(tpl.Item3) - 1) * 60)));
                 }
-                return rect;
+                return points;
             }
             else
                 return new PointCollection();

@@ -23,7 +23,7 @@ namespace ERODS.ViewModels
                     // shows an empty string rather than an error.
                     return System.IO.File.ReadAllText(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LANMEMEX\\ERODS\\DB\\DB_Version.txt"));
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return "";
                 }
@@ -37,7 +37,7 @@ namespace ERODS.ViewModels
                 {
                     return System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return "";
                 }
@@ -53,7 +53,7 @@ namespace ERODS.ViewModels
                     // DateTime(0), the year 1 value.
                     return Util.AssemblyInfo.GetLinkerTime(System.Reflection.Assembly.GetEntryAssembly());
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return new DateTime(0);
                 }
@@ -70,7 +70,7 @@ namespace ERODS.ViewModels
                     // the version inside the brackets never affects the order.
                     return GetReferencedAssemblies.GetReferencedAssembliesRecursive(Assembly.GetEntryAssembly()).Select(a => string.Format("{0} ({1})", a.Key, a.Value.GetName().Version.ToString())).OrderBy(x => x);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return new string[]{ };
                 }
@@ -89,7 +89,7 @@ namespace ERODS.ViewModels
                     dateTime = dateTime.ToLocalTime();
                     return dateTime.DateTime;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return new DateTime(0);
                 }

@@ -39,14 +39,14 @@ namespace ERODS.ViewModels
         public void Update()
         {
             int dotNumber;
-            var dot = CarrierName;
-            int? dotTmp = null;
+            var carrier = CarrierName;
+            int? dot = null;
             // The whitespace test matters only for the text sent; TryParse already fails on blank
             // input, so blank input is sent unchanged as the name.
-            if (!string.IsNullOrWhiteSpace(CarrierName) && int.TryParse(dot, out dotNumber))
+            if (!string.IsNullOrWhiteSpace(CarrierName) && int.TryParse(carrier, out dotNumber))
             {
-                dot = "";
-                dotTmp = (int?)dotNumber;
+                carrier = "";
+                dot = dotNumber;
             }
 
             // Parent and its WSClient must be set. A null client after a session timeout throws
@@ -55,8 +55,8 @@ namespace ERODS.ViewModels
             {
                 DateFrom = DateFrom,
                 DateTo = DateTo,
-                DOTNumber = dotTmp,
-                CarrierName = dot,
+                DOTNumber = dot,
+                CarrierName = carrier,
                 DriverFirstName = FirstName,
                 DriverLastName = LastName,
                 LicenseState = LicenseStateCode,
